@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class ProjectileSinusoidal : ProjectileBase
+{
+    float _amplitude;
+    float _frequency;
+    Vector2 _perp;
+    float _age;
+
+    public void SetSinusoidalParams(float amplitude, float frequency)
+    {
+        _amplitude = amplitude;
+        _frequency = frequency;
+        _perp = new Vector2(-_direction.y, _direction.x);
+    }
+
+	protected override void Update()
+	{
+        _age += Time.deltaTime;
+
+        // Lateral offset is multiplied by deltaTime, so it acts as a sideways speed rather than a
+        // set displacement.
+        Vector2 forDir2 = _speed * Time.deltaTime * _direction;
+        // Frequency is in cycles per second, e.g. 2 gives two full waves per second.
+        float offset = _amplitude * Mathf.Sin(_frequency * _age * Mathf.PI * 2f);
+        Vector2 latDir2 = _perp * offset;
+
+        var pos = (Vector2) transform.position + forDir2 + latDir2 * Time.deltaTime;
+        transform.position = pos;
+
+        base.Update();
+	}
+}
