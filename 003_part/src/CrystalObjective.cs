@@ -43,7 +43,7 @@ public class CrystalObjective : MonoBehaviour, IDamageable, IObjectiveInfo
 
         lastDamageTime = Time.time;
         UpdateHealthbar();
-        laserSFX = AudioManager.Instance.SFXInstanceFromGlobal(GlobalSound.CrystalLaserStartHum);
+        laserSFX = AudioManager.Instance.SFXInstanceFromGlobal(GlobalSound.LaserSFX);
     }
 
     private void Update()
@@ -74,7 +74,7 @@ public class CrystalObjective : MonoBehaviour, IDamageable, IObjectiveInfo
 
         currentHealth -= damage;
         lastDamageTime = Time.time;
-        AudioManager.Instance.PlayGlobalSFX(GlobalSound.CrystalDamaged);
+        AudioManager.Instance.PlayGlobalSFX(GlobalSound.EnemyHurt);
 
         UpdateHealthbar();
 
@@ -125,7 +125,7 @@ public class CrystalObjective : MonoBehaviour, IDamageable, IObjectiveInfo
     private void StartShooting()
     {
         if (!laserSFX.IsPlaying)
-            laserSFX.PlaySFX(restart: true);
+            laserSFX.PlaySFX();
 
         Debug.Log("Spawning lasers...");
         // The flag is set before the reference checks, so Update still stops the hum after
@@ -188,7 +188,7 @@ public class CrystalObjective : MonoBehaviour, IDamageable, IObjectiveInfo
         StopAllCoroutines();
         StopShooting();
         GameManager.Instance.ObjectiveManager.GrantObjectiveXP(ObjectiveNames.Crystal);
-        AudioManager.Instance.PlayGlobalSFX(GlobalSound.CrystalDestroyed);
+        AudioManager.Instance.PlayGlobalSFX(GlobalSound.CompleteObjective);
     }
 
     // ------------------- UI -------------------

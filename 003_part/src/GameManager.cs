@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using AudioAssemblyDef;
-using GAAssemblyDef;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using WeaponGA;
-using WeaponGA.Visuals;
 
 /// <summary>
 /// Scene controller: pause, XP and level-ups, weapon offers, win and loss.
@@ -287,7 +284,7 @@ public class GameManager : MonoBehaviour, ICanPause
             _timeScaleBeforePause = Time.timeScale;
         }
         Time.timeScale = 0;
-        AudioManager.Instance.PlayGlobalSFX(GlobalSound.Upgrade);
+        AudioManager.Instance.PlayGlobalSFX(GlobalSound.LevelUp);
         // Offers arrive later through HandleWeaponOffersReady once the runner finishes.
         StartCoroutine(GARunner.RunGA());
     }

@@ -562,13 +562,13 @@ public sealed class LevelUpOfferComposer
 
             switch (ranged.SpreadMode)
             {
-                case WeaponGA.ProjectileSpread.Random:
+                case WeaponGA.ProjectileSpread.Straight:
                     break;
                 case WeaponGA.ProjectileSpread.Shotgun:
                     list.Add(UpgradeStat.Shotgun_PelletCount);
                     list.Add(UpgradeStat.Shotgun_ConeAngleDeg);
                     break;
-                case WeaponGA.ProjectileSpread.SinWave:
+                case WeaponGA.ProjectileSpread.Sinusoidal:
                     list.Add(UpgradeStat.Sin_Amplitude);
                     list.Add(UpgradeStat.Sin_Frequency);
                     break;
@@ -585,10 +585,10 @@ public sealed class LevelUpOfferComposer
 
             switch (melee.Pattern)
             {
-                case WeaponGA.MeleePattern.TriangleArc:
+                case WeaponGA.MeleePattern.Arc:
                     list.Add(UpgradeStat.ArcDegrees);
                     break;
-                case WeaponGA.MeleePattern.StraightLine:
+                case WeaponGA.MeleePattern.Thrust:
                     list.Add(UpgradeStat.ThrustDistance);
                     break;
             }

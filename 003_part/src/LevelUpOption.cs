@@ -1,10 +1,3 @@
-public enum LevelUpOptionType
-{
-    NoOption,
-    NewWeapon,
-    Upgrade
-}
-
 /// <summary>
 /// Immutable card model: exactly one payload is set, matching Type, and NoOption has neither.
 /// </summary>

@@ -43,7 +43,7 @@ public class ObjectiveDefense : MonoBehaviour, IObjectiveInfo
         // so the objective never activates.
         player = GameObject.FindGameObjectWithTag("Player")?.transform;
         // Reuse one SFX instance — no reset, no restart
-        failureSFX = AudioManager.Instance.SFXInstanceFromGlobal(GlobalSound.EnemyAlert);
+        failureSFX = AudioManager.Instance.SFXInstanceFromGlobal(GlobalSound.DefenseFailure);
 
         // 🎲 Randomly pick a whole-second duration at startup
         defenseDuration = Random.Range(minDefenseDuration, maxDefenseDuration + 1);
@@ -155,7 +155,7 @@ public class ObjectiveDefense : MonoBehaviour, IObjectiveInfo
         objectiveComplete = true;
         Debug.Log($"🏆 Defense objective complete! Area held successfully for {defenseDuration} seconds.");
         FindObjectOfType<ObjectiveManager>()?.GrantObjectiveXP(ObjectiveNames.Defend);
-        AudioManager.Instance.PlayGlobalSFX(GlobalSound.ObjComplete);
+        AudioManager.Instance.PlayGlobalSFX(GlobalSound.CompleteObjective);
     }
 
     /// <summary>

@@ -159,7 +159,7 @@ public class ObjectiveKillZone : MonoBehaviour, IObjectiveInfo
 
         GameManager.Instance.ObjectiveManager.GrantObjectiveXP(ObjectiveNames.KillEnemies);
 
-        AudioManager.Instance.PlayGlobalSFX(GlobalSound.C_SoldierVictory);
+        AudioManager.Instance.PlayGlobalSFX(GlobalSound.CompleteObjective);
 
     }
 

@@ -164,7 +164,7 @@ public class ObjectivePayload : MonoBehaviour, IObjectiveInfo
 
     // Grant XP
     GameManager.Instance.ObjectiveManager.GrantObjectiveXP(ObjectiveNames.Payload);
-    AudioManager.Instance.PlayGlobalSFX(GlobalSound.ObjectiveSuccess);
+    AudioManager.Instance.PlayGlobalSFX(GlobalSound.CompleteObjective);
         
     Debug.Log("Payload objective completed! Escorted successfully to destination.");
   }

@@ -87,7 +87,7 @@ public class ObjectiveShrine : MonoBehaviour, IObjectiveInfo
 
             // Passing the shrine transform lets the orb report back through OnOrbReturned.
             orb.Init(target.position, transform, orbLaunchSpeed);
-            AudioManager.Instance.PlayGlobalSFX(GlobalSound.OrbLaunch);
+            AudioManager.Instance.PlayGlobalSFX(GlobalSound.LaunchOrb);
             spawnedOrbs.Add(orb);
 
 
@@ -110,7 +110,7 @@ public class ObjectiveShrine : MonoBehaviour, IObjectiveInfo
         Debug.Log($"✨ Orb returned ({returnedOrbs}/{orbCount})");
 
         // Once an orb gets back, play the OrbRetrieved sound
-         AudioManager.Instance.PlayGlobalSFX(GlobalSound.OrbRetrieved);
+         AudioManager.Instance.PlayGlobalSFX(GlobalSound.ReturnOrb);
 
 
         // Uses >= with no completed flag, so each extra call after reaching the count grants XP
@@ -125,7 +125,7 @@ public class ObjectiveShrine : MonoBehaviour, IObjectiveInfo
     {
         Debug.Log("Shrine objective complete!");
         FindObjectOfType<ObjectiveManager>()?.GrantObjectiveXP(ObjectiveNames.Shrine);
-        AudioManager.Instance.PlayGlobalSFX(GlobalSound.ObjComplete);
+        AudioManager.Instance.PlayGlobalSFX(GlobalSound.CompleteObjective);
 
     }
     

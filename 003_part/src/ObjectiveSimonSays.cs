@@ -199,7 +199,7 @@ public class ObjectiveSimonSays : MonoBehaviour, IObjectiveInfo
         if (!waitingForInput) return;
 
 
-        AudioManager.Instance.PlayGlobalSFX(GlobalSound.SimonPlate);
+        AudioManager.Instance.PlayGlobalSFX(GlobalSound.ButtonClick);
         
         // Restarted on every press, so inputTimeout limits the gap between presses, e.g. 6 s per
         // step rather than per sequence.
@@ -294,7 +294,7 @@ public class ObjectiveSimonSays : MonoBehaviour, IObjectiveInfo
         objectiveCompleted = true;
         ChangeScreenColor(successColor);
 
-        AudioManager.Instance.PlayGlobalSFX(GlobalSound.ObjectiveSolved);
+        AudioManager.Instance.PlayGlobalSFX(GlobalSound.CompleteObjective);
         
         GameManager.Instance.ObjectiveManager.GrantObjectiveXP(ObjectiveNames.SimonSays);
     }

@@ -95,7 +95,7 @@ public class ObjectiveZone : MonoBehaviour, IObjectiveInfo
         // Trigger callbacks ignore the player once complete, so the flag is cleared here instead.
         playerInside = false;
         GameManager.Instance.ObjectiveManager.GrantObjectiveXP(ObjectiveNames.Zone);
-        AudioManager.Instance.PlayGlobalSFX(GlobalSound.ObjectiveSolved);
+        AudioManager.Instance.PlayGlobalSFX(GlobalSound.CompleteObjective);
         Debug.Log($"✅ Objective Complete! Player stayed inside for {requiredTime} seconds.");
     }
 

@@ -327,7 +327,7 @@ public class ObjectiveZonePayload : MonoBehaviour, IObjectiveInfo
 
     objectiveComplete = true;
     Debug.Log("🎯 Payload reached the destination! Objective complete.");
-    AudioManager.Instance.PlayGlobalSFX(GlobalSound.ObjComplete);
+    AudioManager.Instance.PlayGlobalSFX(GlobalSound.CompleteObjective);
 
     FindObjectOfType<ObjectiveManager>()?.GrantObjectiveXP(ObjectiveNames.ZonePayload);
 

@@ -15,7 +15,7 @@ public class OrbFollower : MonoBehaviour
         // random float offset above head
         offset = new Vector3(Random.Range(-0.5f, 0.5f), 1.2f, 0f);
         
-        AudioManager.Instance.PlayGlobalSFX(GlobalSound.OrbPickup);
+        AudioManager.Instance.PlayGlobalSFX(GlobalSound.GrabOrb);
 
     }
 

@@ -66,10 +66,10 @@ public class RangedWeaponBehavior : MonoBehaviour
 
         switch (SpreadMode)
         {
-            case ProjectileSpread.SingleStraight:
+            case ProjectileSpread.Straight:
                 FireStraight();
                 break;
-            case ProjectileSpread.ConeShotgun:
+            case ProjectileSpread.Shotgun:
                 FireShotgun();
                 break;
             case ProjectileSpread.Sinusoidal:

@@ -90,7 +90,7 @@ public class UIInventoryMenu : MonoBehaviour
                                 + "\nType: " + weaponConfig.WeaponType.ToString();
             // Projectile weapons show range and spread; every other type is described by its melee
             // pattern.
-            if (weaponConfig.WeaponType == WeaponType.Projectile)
+            if (weaponConfig.WeaponType == WeaponType.Ranged)
             {
                 weaponDescription += "\nRange: " + weaponConfig.Range.ToString("F2")
                                      + "\t\tSpread: " + weaponConfig.Spread.ToString();

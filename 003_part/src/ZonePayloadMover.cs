@@ -56,6 +56,6 @@ public class ZonePayloadMover : MonoBehaviour
         GameManager.Instance.ObjectiveManager.GrantObjectiveXP(ObjectiveNames.Payload);
 
         Debug.Log("🏁 ZonePayloadMover: Payload reached center room!");
-        AudioManager.Instance.PlayGlobalSFX(GlobalSound.Event);
+        AudioManager.Instance.PlayGlobalSFX(GlobalSound.CompleteObjective);
     }
 }
