@@ -171,7 +171,7 @@ namespace Start
             Art(go, name);
             go.AddComponent<Rigidbody2D>();
             Circle(go, radius, true);
-            Add<EnemyHealth>(go, ("_xpPickupPrefab", XpPickup.GetComponent<XPPickup>()));
+            Add<EnemyHealth>(go, ("_xpPickupPrefab", XpPickup.GetComponent<XPPickup>())).maxHealth = 12;
             return go;
         }
 
@@ -187,8 +187,8 @@ namespace Start
             animator.AddState("Idle", 1f);
             animator.AddState("Attack", 0.5f, "isAttacking", 0.25f, "AnimEvent_DealDamage");
             var attack = go.AddComponent<RepeatingAttack>();
-            attack.damage = 5;
-            attack.cooldown = 0.5f;
+            attack.damage = 2;
+            attack.cooldown = 1f;
             attack.animator = animator;
             return go;
         }
@@ -212,7 +212,7 @@ namespace Start
             attack.animator = animator;
             attack.projectilePrefab = shot;
             attack.shootPoint = Go("ShootPoint", go.transform, 0.4f).transform;
-            attack.damage = 5;
+            attack.damage = 3;
             attack.projectileSpeed = 6f;
             return go;
         }

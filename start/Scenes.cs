@@ -144,6 +144,8 @@ namespace Start
             spawner.cam = camera;
             spawner.obstacleMask = LayerMask.GetMask("Obstacles");
             spawner.enemyPrefabs = new[] { Assets.MeleeEnemy, Assets.RangedEnemy };
+            spawner.maxAliveStart = 8;
+            spawner.spawnIntervalStart = 2f;
             spawner.tierGroups = new[]
             {
                 new EnemySpawner2D.TierGroup { name = "Melee", prefabs = new[] { Assets.MeleeEnemy }, baseWeight = 1f },

@@ -25,6 +25,7 @@ public class UILevelUpMenu : MonoBehaviour
 
     #region private
     private RectTransform _containerRect;
+    private UpgradeLogger _upgradeLogger;
     private bool _pickedWeapon = false;
     private bool _setup = false;
     #endregion
@@ -38,6 +39,7 @@ public class UILevelUpMenu : MonoBehaviour
     {
         _setup = true;
         _containerRect = _weaponContainerPrefab.GetComponent<RectTransform>();
+        _upgradeLogger = new UpgradeLogger();
 
         for (int i = 0; i < 10; i++)
         {
@@ -160,6 +162,7 @@ public class UILevelUpMenu : MonoBehaviour
                     _pickedWeapon = true;
 
                     var chosenConfig = _currentDisplayedOptions[capturedIndex].NewWeaponConfig;
+                    _upgradeLogger.LogNewWeaponSelection(GameManager.Instance.CurrentLVL, GameManager.Instance.WeaponInventory.Weapons, chosenConfig);
                     EquipChosenWeapon(chosenConfig);
                     GameManager.Instance.CloseLevelUp();
                     AudioManager.Instance.PlayGlobalSFX(GlobalSound.ButtonClick);
@@ -178,7 +181,8 @@ public class UILevelUpMenu : MonoBehaviour
 
                     _pickedWeapon = true;
 
-                    LevelUpOption.Upgrade(upgradeOffer);
+                    _upgradeLogger.LogUpgradeSelection(GameManager.Instance.CurrentLVL, GameManager.Instance.WeaponInventory.Weapons, upgradeOffer);
+                    UpgradeApplier.Apply(upgradeOffer);
                     GameManager.Instance.CloseLevelUp();
                     AudioManager.Instance.PlayGlobalSFX(GlobalSound.ButtonClick);
                 };

@@ -33,7 +33,7 @@ namespace UnityEngine
     public static class Application
     {
         public static bool isPlaying => true;
-        public static string persistentDataPath => Engine.PersistentDataPath;
+        public static string persistentDataPath => Directory.CreateDirectory(Engine.PersistentDataPath).FullName;
         public static void Quit() => Engine.QuitRequested = true;
     }
 
