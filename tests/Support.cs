@@ -62,3 +62,53 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    using System.Linq;
+    using WeaponGA;
+
+    /// <summary>Level set-ups that the level tests share.</summary>
+    public static class Level
+    {
+        /// <summary>
+        /// Lands on the planet with the enemy spawner switched off, then takes the first card, or
+        /// closes the level-up without a weapon.
+        /// </summary>
+        public static Game Quiet(string planet = "Mars", string character = "Astronaut", bool pick = false)
+        {
+            var game = new Game();
+            game.Do("click Play", "click " + planet, "click Next", "click " + character, "click Start", "wait 0.1");
+            Game.Named("Enemy Manager").SetActive(false);
+            game.Do("wait 4");
+            if (pick) game.Pick();
+            else GameManager.Instance.CloseLevelUp();
+            return game;
+        }
+
+        public static WeaponConfig Config(WeaponType type, ProjectileSpread spread = ProjectileSpread.Straight,
+            MeleePattern pattern = MeleePattern.Arc, int damage = 20, float cooldown = 0.5f, float range = 6f) => new WeaponConfig
+        {
+            WeaponType = type, Spread = spread, MeleePattern = pattern, Damage = damage, Cooldown = cooldown, Range = range,
+            Knockback = 2f, Element = WeaponElement.Fire, Shotgun_PelletCount = 5, Shotgun_ConeAngle = 40f,
+            Sin_Amplitude = 1f, Sin_Frequency = 2f, LShape_CornerAngle = 90f, LShape_LegLengthRatio = 1f,
+            Arc_ArcDegrees = 120f, Thrust_LungeDistance = 1f
+        };
+
+        /// <summary>Builds and equips a weapon as a picked new-weapon card does.</summary>
+        public static WeaponController Equip(WeaponConfig cfg)
+        {
+            var inventory = GameManager.Instance.WeaponInventory;
+            var go = Game.Find<WeaponAssembler>().BuildWeaponInstance(cfg, inventory.transform);
+            var weapon = go.GetComponent<WeaponController>();
+            inventory.AddWeapon(weapon);
+            return weapon;
+        }
+
+        public static GameObject Spawn(GameObject prefab, float x, float y) =>
+            UnityEngine.Object.Instantiate(prefab, new UnityEngine.Vector3(x, y, 0f), UnityEngine.Quaternion.identity);
+
+        public static int Count(string name) =>
+            UnityEngine.Object.FindObjectsOfType<UnityEngine.GameObject>().Count(g => g.name == name + "(Clone)");
+    }
+}

@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using WeaponGA;
+using Xunit;
+
+namespace Tests
+{
+    public class LevelTests
+    {
+        static Button[] Cards() => Object.FindObjectsOfType<UIPickWeapon>().Select(p => p.Button).ToArray();
+
+        static List<LevelUpOption> Shown() => (List<LevelUpOption>)typeof(UILevelUpMenu)
+            .GetField("_currentDisplayedOptions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .GetValue(GameManager.Instance.UIManager.LevelUpMenu);
+
+        [Fact]
+        public void The_ship_lands_from_below_the_view_and_only_then_the_player_shows_and_moves()
+        {
+            using var game = new Game();
+            game.Do("click Play", "click Mars", "click Next", "click Astronaut", "click Start", "wait 0.1");
+            var player = GameManager.Instance.Player;
+            var ship = GameManager.Instance.IntroShipController;
+            Assert.True(Camera.main.WorldToViewportPoint(ship.transform.position).y < 0f);
+            Assert.False(player.GetComponent<PlayerController>().enabled);
+            Assert.All(player.GetComponentsInChildren<Renderer>(true), r => Assert.False(r.enabled));
+
+            game.Do("move 1 0", "wait 1");
+            Assert.Equal(0f, player.transform.position.x);
+            game.Do("wait 3", "click Card 1", "wait 1");
+
+            Assert.True(ship.hasLanded);
+            Assert.True(player.GetComponentInChildren<SpriteRenderer>().enabled);
+            Assert.InRange(player.transform.position.x, 4.7f, 5.1f);
+        }
+
+        [Fact]
+        public void A_level_up_stops_time_shows_each_generation_read_only_and_the_last_pickable()
+        {
+            using var game = new Game();
+            game.Do("click Play", "click Mars", "click Next", "click Knight", "click Start", "wait 0.1");
+            Game.Named("Enemy Manager").SetActive(false);
+            var clickable = new List<bool>();
+            Game.Find<WeaponGA.GARunner>().OnOffersReady += (o, more) => clickable.Add(Cards().Any(c => c.gameObject.activeSelf && c.interactable));
+            game.Do("wait 4");
+
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Contains("menu: LevelUpMenu", game.Screen());
+            Assert.Equal(Enumerable.Range(0, 25).Select(i => i == 24), clickable);
+            Assert.Equal(4, Shown().Count(o => o.Type == LevelUpOptionType.NewWeapon));
+
+            game.Pick();
+            Assert.Equal(1f, Time.timeScale);
+            GameManager.Instance.AddXP(25);
+            game.Do("wait 1");
+            Assert.Contains("menu: LevelUpMenu", game.Screen());
+        }
+
+        [Fact]
+        public void Picking_a_new_weapon_builds_equips_and_logs_it_and_time_resumes()
+        {
+            using var game = Level.Quiet(pick: false);
+            GameManager.Instance.AddXP(25);
+            game.Do("wait 1");
+            var offered = Shown()[2].NewWeaponConfig;
+            game.Do("click Card 3");
+
+            var weapon = Assert.Single(GameManager.Instance.WeaponInventory.Weapons);
+            Assert.Same(offered, weapon.CurrentConfig);
+            Assert.Equal(1f, Time.timeScale);
+            var line = Assert.Single(File.ReadAllLines(Path.Combine(game.DataPath, "ChosenUpgrades.jsonl")));
+            Assert.Contains("\"type\":\"new_weapon\"", line);
+            Assert.Contains("\"player_level\":2", line);
+        }
+
+        static float Read(UpgradeOffer offer) => (float)typeof(LevelUpOfferComposer)
+            .GetMethod("ReadCurrentValue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+            .Invoke(null, new object[] { offer.Target, offer.Stat });
+
+        [Fact]
+        public void Picking_an_upgrade_changes_that_weapons_stat_by_its_percent_or_flips_its_enum_and_logs_it()
+        {
+            using var game = Level.Quiet(pick: false);
+            for (int i = 0; i < 6; i++) Level.Equip(Level.Config(i % 2 == 0 ? WeaponType.Ranged : WeaponType.Melee, ProjectileSpread.Shotgun));
+            GameManager.Instance.AddXP(25);
+            game.Do("wait 1");
+            var offer = Shown()[0].UpgradeOffer;
+            var ranged = offer.Target.GetComponent<RangedWeaponBehavior>();
+            var melee = offer.Target.GetComponent<MeleeWeaponBehavior>();
+            float before = offer.Type == UpgradeType.PercentNumeric ? Read(offer) : 0f;
+
+            game.Do("click Card 1");
+
+            float factor = 1f + offer.PercentDelta / 100f;
+            if (offer.IsElementFlip) Assert.Equal(offer.NewElement, ranged ? ranged.Element : melee.Element);
+            else if (offer.IsSpreadFlip) Assert.Equal(offer.NewSpread, ranged.SpreadMode);
+            else if (offer.IsPatternFlip) Assert.Equal(offer.NewPattern, melee.Pattern);
+            else if (offer.Stat == UpgradeStat.Damage) Assert.Equal(Mathf.RoundToInt(before * factor), Read(offer));
+            else if (offer.Stat == UpgradeStat.Shotgun_PelletCount) Assert.Equal(Mathf.Max(1, Mathf.RoundToInt(before * factor)), Read(offer));
+            else Assert.Equal(before * factor, Read(offer), 4);
+            var line = File.ReadAllLines(Path.Combine(game.DataPath, "ChosenUpgrades.jsonl")).Single();
+            Assert.Contains(offer.Type == UpgradeType.EnumFlip ? "\"kind\":\"upgrade_enum\"" : "\"kind\":\"upgrade_numeric\"", line);
+        }
+    }
+}
