@@ -105,3 +105,84 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    public class CombatTests
+    {
+        static int Sounds(Game game, string name) => game.Output.Split('\n').Count(l => l.StartsWith("[sound] " + name + " "));
+
+        static float Angle(Transform t)
+        {
+            Vector3 right = t.rotation * Vector3.right;
+            return Mathf.Atan2(right.y, right.x) * Mathf.Rad2Deg;
+        }
+
+        [Fact]
+        public void A_ranged_weapon_turns_to_the_mouse_fires_on_its_cooldown_and_its_shots_kill_and_expire()
+        {
+            using var game = Level.Quiet();
+            game.Do("mouse 960 1080", "wait 0.5");
+            Assert.Equal(90f, Angle(GameManager.Instance.WeaponInventory.transform.GetChild(0)), 1);
+
+            game.Do("mouse 1920 540");
+            var weapon = Level.Equip(Level.Config(WeaponType.Ranged, cooldown: 0.5f, range: 8f));
+            var enemy = Level.Spawn(Start.Assets.MeleeEnemy, 5f, 0.25f);
+            enemy.GetComponent<EnemyMovement>().enabled = false;
+            game.Do("wait 0.2");
+            Assert.Equal(1, Level.Count("Bullet"));
+            game.Do("wait 0.9");
+
+            Assert.True(enemy == null);
+            Assert.Equal(1, Level.Count("XP"));
+            Assert.Equal(1, Sounds(game, "EnemyHurt"));
+            game.Do("wait 1");
+            Assert.InRange(Level.Count("Bullet"), 0, 2);
+        }
+
+        [Theory]
+        [InlineData(ProjectileSpread.Shotgun, "Bullet", 5)]
+        [InlineData(ProjectileSpread.Sinusoidal, "WaveBullet", 1)]
+        [InlineData(ProjectileSpread.LShape, "BentBullet", 1)]
+        public void Each_spread_fires_its_own_projectiles(ProjectileSpread spread, string projectile, int count)
+        {
+            using var game = Level.Quiet();
+            Level.Equip(Level.Config(WeaponType.Ranged, spread, cooldown: 2f));
+            game.Do("wait 0.1");
+            Assert.Equal(count, Level.Count(projectile));
+        }
+
+        [Fact]
+        public void Shots_destroy_enemy_shots_and_stop_at_obstacles()
+        {
+            using var game = Level.Quiet();
+            var library = Start.Assets.WeaponLibrary;
+            var shot = Level.Spawn(library.StraightProjectilePrefab, 3f, 0f).GetComponent<ProjectileStraight>();
+            shot.Init(new Vector2(3f, 0f), new Vector2(1f, 0f), 10f, 5, 1f, 50f, WeaponElement.None);
+            var enemyShot = Level.Spawn(Start.Assets.RangedEnemy.GetComponent<RangedAttack>().projectilePrefab, 4f, 0f);
+            var toRock = Level.Spawn(library.StraightProjectilePrefab, 14f, -8f).GetComponent<ProjectileStraight>();
+            toRock.Init(new Vector2(14f, -8f), new Vector2(1f, 0f), 10f, 5, 1f, 50f, WeaponElement.None);
+            game.Do("wait 0.5");
+
+            Assert.True(shot == null && enemyShot == null);
+            Assert.True(toRock == null);
+        }
+
+        [Theory]
+        [InlineData(MeleePattern.Arc)]
+        [InlineData(MeleePattern.Thrust)]
+        public void A_melee_swing_hits_each_enemy_in_reach_once(MeleePattern pattern)
+        {
+            using var game = Level.Quiet();
+            game.Do("mouse 1920 540", "wait 0.5");
+            var weapon = Level.Equip(Level.Config(WeaponType.Melee, pattern: pattern, damage: 4, cooldown: 3f));
+            var a = Level.Spawn(Start.Assets.MeleeEnemy, 1.6f, 0.1f);
+            var b = Level.Spawn(Start.Assets.MeleeEnemy, 2.2f, 0.1f);
+            foreach (var e in new[] { a, b }) e.GetComponent<EnemyMovement>().enabled = false;
+            game.Do("wait 1");
+
+            Assert.Equal(2, Sounds(game, "EnemyHurt"));
+            Assert.False(weapon.GetComponent<MeleeWeaponBehavior>()._isAttacking);
+        }
+    }
+}
