@@ -186,3 +186,170 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    public class EnemyAndPlayerTests
+    {
+        [Fact]
+        public void The_spawner_spawns_enemies_outside_the_view_inside_the_area()
+        {
+            using var game = new Game();
+            game.Land();
+            game.Pick();
+            var spawned = new List<Vector3>();
+            for (int i = 0; i < 150 && spawned.Count == 0; i++)
+            {
+                game.Do("wait 0.02");
+                spawned.AddRange(Object.FindObjectsOfType<EnemyHealth>().Select(e => e.transform.position));
+            }
+
+            Assert.NotEmpty(spawned);
+            Assert.All(spawned, p =>
+            {
+                Vector3 v = Camera.main.WorldToViewportPoint(p);
+                Assert.True(v.x < 0f || v.x > 1f || v.y < 0f || v.y > 1f);
+                Assert.InRange(p.x, -29f, 29f);
+                Assert.InRange(p.y, -29f, 29f);
+            });
+        }
+
+        [Fact]
+        public void Melee_enemies_seek_round_obstacles_and_hurt_the_player_in_range()
+        {
+            using var game = Level.Quiet();
+            game.Do("move -1 1", "wait 3.3", "move 0 0");
+            var enemy = Level.Spawn(Start.Assets.MeleeEnemy, -23f, 10f);
+            game.Do("wait 6");
+
+            Assert.InRange(Vector3.Distance(enemy.transform.position, GameManager.Instance.Player.transform.position), 0f, 1.2f);
+            Assert.True(GameManager.Instance.GetPlayerStats().Health < 100);
+            Assert.Contains("[sound] PlayerHurt (SFX)", game.Output);
+        }
+
+        [Fact]
+        public void Ranged_enemies_keep_their_distance_dodge_and_shoot_the_player()
+        {
+            using var game = Level.Quiet();
+            var enemy = Level.Spawn(Start.Assets.RangedEnemy, 12f, 0f);
+            game.Do("wait 5");
+            Assert.InRange(enemy.transform.position.x, 4.5f, 7.5f);
+            int lost = 100 - GameManager.Instance.GetPlayerStats().Health;
+            Assert.True(lost > 0 && lost % 3 == 0);
+
+            enemy.GetComponent<RangedAttack>().enabled = false;
+            enemy.transform.position = new Vector3(1.5f, 0f, 0f);
+            game.Do("wait 0.2");
+            Assert.True(enemy.transform.position.x > 2f);
+        }
+
+        [Fact]
+        public void A_hit_pushes_the_enemy_and_a_death_is_announced_drops_XP_and_removes_it()
+        {
+            using var game = Level.Quiet();
+            var enemy = Level.Spawn(Start.Assets.MeleeEnemy, 8f, 8f).GetComponent<EnemyHealth>();
+            EnemyHealth died = null;
+            System.Action<EnemyHealth> onDied = e => died = e;
+            EnemyHealth.OnAnyEnemyDied += onDied;
+            enemy.TakeHit(5, new Vector2(1f, 0f), 6f, WeaponElement.None);
+            Assert.True(enemy.GetComponent<Rigidbody2D>().linearVelocity.x > 5f);
+
+            enemy.TakeDamage(7);
+            EnemyHealth.OnAnyEnemyDied -= onDied;
+            game.Do("wait 0.1");
+
+            Assert.Same(enemy, died);
+            Assert.True(enemy == null);
+            Assert.Equal(1, Level.Count("XP"));
+        }
+
+        [Fact]
+        public void An_XP_pickup_adds_XP_and_the_bar_shows_XP_and_level()
+        {
+            using var game = Level.Quiet();
+            Level.Spawn(Start.Assets.XpPickup, 2f, 0f);
+            game.Do("move 1 0", "wait 0.5", "move 0 0");
+
+            Assert.Equal(10, GameManager.Instance.CurrentXP);
+            Assert.Contains("slider: XPBar = 10", game.Screen());
+            Assert.Contains("text: LVL: 1", game.Screen());
+            Assert.Equal(0, Level.Count("XP"));
+        }
+
+        [Fact]
+        public void The_first_level_takes_25_XP_then_five_times_the_root_of_all_XP_and_one_grant_can_give_several()
+        {
+            using var game = Level.Quiet();
+            var gm = GameManager.Instance;
+            gm.AddXP(24);
+            Assert.Equal((1, 24, 25), (gm.CurrentLVL, gm.CurrentXP, gm.NextLVLXP));
+            gm.AddXP(76);
+            Assert.Equal((3, 25, 50), (gm.CurrentLVL, gm.CurrentXP, gm.NextLVLXP));
+
+            game.Do("wait 1");
+            Assert.Contains("menu: LevelUpMenu", game.Screen());
+            game.Pick();
+            game.Do("wait 1");
+            Assert.Contains("menu: LevelUpMenu", game.Screen());
+        }
+
+        [Fact]
+        public void The_HP_display_follows_the_player_and_at_0_HP_the_game_over_screen_opens_without_pause()
+        {
+            using var game = Level.Quiet();
+            game.Do("move 1 0", "wait 0.5", "move 0 0");
+            var hp = Game.Named("HP");
+            Assert.Equal(GameManager.Instance.Player.transform.position, hp.transform.position);
+            Assert.Contains("text: HP: 100", game.Screen());
+
+            GameManager.Instance.GetPlayerStats().TakeDamage(98);
+            Assert.Contains("text: HP: 2", game.Do("wait 0.1", "screen"));
+            Level.Spawn(Start.Assets.MeleeEnemy, 3f, 0f);
+            game.Do("wait 3", "key escape");
+
+            Assert.Contains("menu: GameOver", game.Screen());
+            Assert.Contains("text: HP: 0", game.Screen());
+            Assert.Contains("[sound] PlayerDie (SFX)", game.Output);
+            Assert.True(GameManager.Instance.IsGameEnded);
+            game.Do("click Main Menu", "wait 0.1");
+            Assert.Contains("scene: Main Menu", game.Screen());
+        }
+
+        [Fact]
+        public void Escape_pauses_and_resumes_steps_back_from_a_submenu_and_the_pause_buttons_work()
+        {
+            using var game = Level.Quiet();
+            game.Do("key escape");
+            Assert.Contains("menu: PauseMenu", game.Screen());
+            Assert.Equal(0f, Time.timeScale);
+            game.Do("key escape");
+            Assert.Contains("menu: HUD", game.Screen());
+            Assert.Equal(1f, Time.timeScale);
+
+            game.Do("key escape", "click Inventory", "key escape");
+            Assert.Contains("menu: PauseMenu", game.Screen());
+            game.Do("click Resume");
+            Assert.Contains("menu: HUD", game.Screen());
+            Assert.Equal(1f, Time.timeScale);
+
+            game.Do("key escape", "click Main Menu", "wait 0.1");
+            Assert.Contains("scene: Main Menu", game.Screen());
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void The_inventory_shows_an_icon_per_weapon_and_the_menu_describes_each()
+        {
+            using var game = Level.Quiet();
+            var sword = Level.Equip(Level.Config(WeaponType.Melee, pattern: MeleePattern.Thrust));
+            var gun = Level.Equip(Level.Config(WeaponType.Ranged, ProjectileSpread.Shotgun, cooldown: 0.2f));
+            var slots = Game.Named("Inventory").GetComponentsInChildren<Image>();
+
+            Assert.Equal(new[] { "Thrust_Slow", "Shotgun_Fast" }, slots.Take(2).Select(s => s.sprite.name));
+            Assert.Equal(6, slots.Length);
+            string menu = game.Do("key escape", "click Inventory", "screen");
+            Assert.Contains("Type: Melee | Pattern: Thrust\tDistance: 1.00", menu);
+            Assert.Contains("Type: Ranged | Range: 6.00\t\tSpread: Shotgun", menu);
+        }
+    }
+}
