@@ -65,6 +65,7 @@ namespace Tests
 
 namespace Tests
 {
+    using System;
     using System.Linq;
     using WeaponGA;
 
@@ -107,6 +108,37 @@ namespace Tests
 
         public static GameObject Spawn(GameObject prefab, float x, float y) =>
             UnityEngine.Object.Instantiate(prefab, new UnityEngine.Vector3(x, y, 0f), UnityEngine.Quaternion.identity);
+
+        static UnityEngine.Vector3 PlayerAt => GameManager.Instance.Player.transform.position;
+
+        static void Toward(Game game, UnityEngine.Vector3 target)
+        {
+            var d = target - PlayerAt;
+            game.Do(FormattableString.Invariant($"move {d.x:F3} {d.y:F3}"), "wait 0.02");
+        }
+
+        /// <summary>Walks the player to (x, y) with the movement keys, as a player steers.</summary>
+        public static void GoTo(Game game, float x, float y)
+        {
+            var target = new UnityEngine.Vector3(x, y, 0f);
+            for (int i = 0; i < 2000 && UnityEngine.Vector2.Distance(PlayerAt, target) > 0.1f; i++) Toward(game, target);
+            game.Do("move 0 0");
+        }
+
+        /// <summary>Keeps the player within reach of the target for that long.</summary>
+        public static void Follow(Game game, UnityEngine.Transform target, float seconds, float reach = 2f)
+        {
+            for (float t = 0f; t < seconds; t += UnityEngine.Engine.FrameTime)
+            {
+                if (target == null) break;
+                if (UnityEngine.Vector2.Distance(PlayerAt, target.position) > reach) Toward(game, target.position);
+                else game.Do("move 0 0", "wait 0.02");
+            }
+            game.Do("move 0 0");
+        }
+
+        public static T Private<T>(object target, string field) => (T)target.GetType()
+            .GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
 
         public static int Count(string name) =>
             UnityEngine.Object.FindObjectsOfType<UnityEngine.GameObject>().Count(g => g.name == name + "(Clone)");

@@ -1,0 +1,161 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class ObjectiveTests
+    {
+        static bool Complete(ObjectiveNames name) => GameManager.Instance.CompleteObjectives[name];
+
+        static T Objective<T>() where T : Object => Game.Find<T>();
+
+        [Fact]
+        public void Zone_completes_after_the_rolled_time_inside_and_progress_decays_after_leaving()
+        {
+            using var game = Level.Quiet();
+            var zone = Objective<ObjectiveZone>();
+            Level.GoTo(game, 10f, 0f);
+            game.Do("wait 3");
+            Level.GoTo(game, 10f, 5f);
+            float held = Level.Private<float>(zone, "timeInside");
+            game.Do("wait 4");
+            Assert.Equal(held, Level.Private<float>(zone, "timeInside"));
+            game.Do("wait 2");
+            Assert.True(Level.Private<float>(zone, "timeInside") < held);
+
+            Level.GoTo(game, 10f, 0f);
+            game.Do("wait " + zone.requiredTime);
+            Assert.True(Complete(ObjectiveNames.Zone));
+            Assert.Equal(2, GameManager.Instance.CurrentLVL);
+        }
+
+        [Fact]
+        public void Kill_zone_counts_only_kills_inside_it_up_to_the_rolled_number()
+        {
+            using var game = Level.Quiet();
+            var zone = Objective<ObjectiveKillZone>();
+            var outside = Level.Spawn(Start.Assets.MeleeEnemy, 8f, 8f);
+            outside.GetComponent<EnemyHealth>().TakeDamage(50);
+            for (int i = 0; i < zone.requiredKills; i++)
+            {
+                Assert.False(Complete(ObjectiveNames.KillEnemies));
+                var enemy = Level.Spawn(Start.Assets.MeleeEnemy, -12f, 2f);
+                game.Do("wait 0.1");
+                enemy.GetComponent<EnemyHealth>().TakeDamage(50);
+            }
+
+            Assert.True(Complete(ObjectiveNames.KillEnemies));
+            Assert.Equal($"KillZone Progress: {zone.requiredKills}/{zone.requiredKills} kills", zone.StatusText());
+        }
+    
+        [Fact]
+        public void Payload_is_escorted_along_the_A_star_path_round_the_rock_through_its_waypoints()
+        {
+            using var game = Level.Quiet("Neptune");
+            var payload = Objective<ObjectivePayload>();
+            var path = Level.Private<List<Vector3>>(payload, "path");
+            Assert.DoesNotContain(path, p => Mathf.Abs(p.x + 12f) < 2f && Mathf.Abs(p.y - 11f) < 2f);
+
+            Level.GoTo(game, -12f, 4f);
+            game.Do("wait 1");
+            Level.GoTo(game, -12f, -2f);
+            Vector3 stopped = payload.transform.position;
+            game.Do("wait 1");
+            Assert.Equal(stopped, payload.transform.position);
+
+            Level.Follow(game, payload.transform, 20f);
+            Assert.True(payload.objectiveCompleted);
+            Assert.True(Complete(ObjectiveNames.Payload));
+            Assert.True(Vector3.Distance(payload.transform.position, payload.waypoints[1].position) < 1f);
+        }
+
+        [Fact]
+        public void The_pathfinder_finds_a_clear_path_and_falls_back_to_the_goal_when_there_is_none()
+        {
+            using var game = Level.Quiet("Neptune");
+            var finder = Objective<PayloadPathfinder>();
+            var path = finder.FindPath(new Vector3(-12f, 6f, 0f), new Vector3(-12f, 16f, 0f));
+            Assert.Equal(new Vector3(-12f, 16f, 0f), path.Last());
+            Assert.All(path, p => Assert.Null(Physics2D.OverlapCircle(p, finder.clearanceRadius, finder.obstacleMask)));
+
+            var unreachable = finder.FindPath(new Vector3(-12f, 6f, 0f), new Vector3(-12f, 11f, 0f));
+            Assert.Equal(new[] { new Vector3(-12f, 11f, 0f) }, unreachable);
+            Assert.Contains("Pathfinder: No valid path found.", game.Output);
+        }
+
+        [Fact]
+        public void Zone_payload_mover_rolls_straight_to_its_target_while_the_player_is_near()
+        {
+            using var game = Level.Quiet();
+            var cart = Objective<ZonePayloadMover>();
+            game.Do("wait 2");
+            Assert.Equal(new Vector3(-14f, -12f, 0f), cart.transform.position);
+
+            Level.GoTo(game, -14f, -10f);
+            Level.Follow(game, cart.transform, 8f);
+            Assert.True(cart.objectiveCompleted);
+            Assert.True(Complete(ObjectiveNames.Payload));
+            Assert.Equal(-12f, cart.transform.position.y);
+        }
+    
+        static void Press(Game game, int plate)
+        {
+            float x = 9f + 2f * plate;
+            Level.GoTo(game, GameManager.Instance.Player.transform.position.x, -4.6f);
+            Level.GoTo(game, x, -4.6f);
+            Level.GoTo(game, x, -3f);
+        }
+
+        [Fact]
+        public void Simon_says_grows_the_sequence_on_success_and_replays_it_after_a_wrong_plate_or_a_timeout()
+        {
+            using var game = Level.Quiet("Neptune");
+            var simon = Objective<ObjectiveSimonSays>();
+            var sequence = Level.Private<List<int>>(simon, "sequence");
+            Level.GoTo(game, 12f, -5f);
+            game.Do("wait 4");
+            Assert.True(simon.AcceptingInput);
+            Press(game, (sequence[0] + 1) % 4);
+            game.Do("wait 0.1");
+            Assert.False(simon.AcceptingInput);
+            Assert.Contains("[sound] SimonSays(Clone) (SFX)", game.Output);
+            Assert.Single(sequence);
+
+            game.Do("wait " + (2f + 1.2f + simon.inputTimeout));
+            Assert.Single(sequence);
+            Assert.False(simon.AcceptingInput);
+
+            while (!Complete(ObjectiveNames.SimonSays))
+            {
+                int round = sequence.Count;
+                for (int i = 0; i < 200 && !simon.AcceptingInput; i++) game.Do("wait 0.1");
+                foreach (int plate in sequence.ToList()) Press(game, plate);
+                game.Do("wait 1.5");
+                Assert.True(Complete(ObjectiveNames.SimonSays) || sequence.Count == round + 1);
+            }
+            Assert.Equal(simon.maxSequenceLengthChosen, sequence.Count);
+        }
+
+        [Fact]
+        public void Zone_payload_is_captured_then_its_payload_is_escorted_to_its_destination()
+        {
+            using var game = Level.Quiet("Terra");
+            var objective = Objective<ObjectiveZonePayload>();
+            Level.GoTo(game, 10f, 1f);
+            game.Do("wait 2");
+            Level.GoTo(game, 10f, -6f);
+            float held = Level.Private<float>(objective, "captureProgress");
+            game.Do("wait 2");
+            Assert.Equal(held - 1f, Level.Private<float>(objective, "captureProgress"), 1);
+            Level.GoTo(game, 10f, 1f);
+            game.Do("wait 5");
+            var cart = Game.Named("ZoneCart").transform;
+
+            Level.Follow(game, cart, 12f);
+            Assert.True(Complete(ObjectiveNames.ZonePayload));
+            Assert.True(Vector3.Distance(cart.position, Game.Named("spawnroom1").transform.position) <= 1f);
+        }
+    }
+}
