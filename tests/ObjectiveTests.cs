@@ -157,5 +157,124 @@ namespace Tests
             Assert.True(Complete(ObjectiveNames.ZonePayload));
             Assert.True(Vector3.Distance(cart.position, Game.Named("spawnroom1").transform.position) <= 1f);
         }
+    
+        [Fact]
+        public void Shrine_orbs_launch_when_the_player_comes_near_and_each_is_carried_back()
+        {
+            using var game = Level.Quiet("Neptune");
+            var shrine = Objective<ObjectiveShrine>();
+            game.Do("wait 1");
+            Assert.Empty(shrine.spawnedOrbs);
+            Level.GoTo(game, 0f, -10f);
+            game.Do("wait " + (shrine.orbCount * shrine.orbLaunchDelay + 3f));
+            Assert.Equal(shrine.orbCount, shrine.spawnedOrbs.Count);
+            Assert.Contains("[sound] LaunchOrb (SFX)", game.Output);
+
+            foreach (var orb in shrine.spawnedOrbs.ToList())
+            {
+                Level.GoTo(game, orb.transform.position.x, orb.transform.position.y);
+                game.Do("wait 0.1");
+                Assert.NotNull(orb.GetComponent<OrbFollower>());
+            }
+            Assert.Contains("[sound] GrabOrb (SFX)", game.Output);
+            Level.GoTo(game, 0f, -12.5f);
+            game.Do("wait 3");
+
+            Assert.Equal($"Shrine: {shrine.orbCount}/{shrine.orbCount} orbs returned", shrine.StatusText());
+            Assert.True(Complete(ObjectiveNames.Shrine));
+        }
+
+        [Fact]
+        public void Defense_holds_for_the_rolled_time_and_an_enemy_inside_resets_it()
+        {
+            using var game = Level.Quiet("Terra");
+            var defense = Objective<ObjectiveDefense>();
+            Level.GoTo(game, -12f, 0f);
+            game.Do("wait 2");
+            var enemy = Level.Spawn(Start.Assets.MeleeEnemy, -15f, 3f);
+            enemy.GetComponent<EnemyMovement>().enabled = false;
+            game.Do("wait 0.5");
+            Assert.Equal(0f, Level.Private<float>(defense, "defenseTimer"));
+            Assert.Contains("[sound] DefenseFailure(Clone) (SFX)", game.Output);
+
+            enemy.GetComponent<EnemyHealth>().TakeDamage(50);
+            game.Do("wait " + (defense.defenseDuration - 1));
+            Assert.False(Complete(ObjectiveNames.Defend));
+            game.Do("wait 1.2");
+            Assert.True(Complete(ObjectiveNames.Defend));
+        }
+
+        [Fact]
+        public void Crystal_fires_rotating_lasers_when_hit_heals_after_a_quiet_spell_and_breaks()
+        {
+            using var game = Level.Quiet();
+            var crystal = Objective<CrystalObjective>();
+            Level.GoTo(game, 0f, 8f);
+            crystal.TakeDamage(30);
+            Assert.Equal(4, Level.Count("Laser"));
+            var pivot = crystal.laserPivot.rotation;
+            game.Do("wait 6");
+            Assert.NotEqual(pivot, crystal.laserPivot.rotation);
+            Assert.True(GameManager.Instance.GetPlayerStats().Health < 100);
+
+            Level.GoTo(game, 0f, 2f);
+            game.Do("wait 10");
+            Assert.Equal(0, Level.Count("Laser"));
+            Assert.Equal($"Crystal HP: {crystal.maxHealthValue}/{crystal.maxHealthValue}", crystal.StatusText());
+
+            game.Do("mouse 960 1080");
+            Level.Equip(Level.Config(WeaponGA.WeaponType.Ranged, damage: 20, cooldown: 0.25f, range: 9f));
+            Level.GoTo(game, 0f, 5f);
+            game.Do("wait 3");
+            Assert.True(Complete(ObjectiveNames.Crystal));
+            Assert.Equal(0, Level.Count("Laser"));
+        }
+    
+        [Fact]
+        public void A_completed_objective_grants_XP_is_marked_shows_the_notice_and_the_UI_lists_and_points_at_objectives()
+        {
+            using var game = Level.Quiet();
+            Assert.Matches("text: Zone Progress: 0.0/\\d+ seconds \\| KillZone Progress: 0/\\d kills \\| Crystal HP: (\\d+)/\\1", game.Screen());
+            var indicators = Object.FindObjectsOfType<UIObjectiveIndicator>();
+            Assert.Equal(new[] { 0f, 0f, 1f }, indicators.Select(i => i.CanvasGroup.alpha));
+            var notice = Level.Private<GameObject>(GameManager.Instance.UIManager, "_completeObjectiveNotification");
+            Assert.False(notice.activeSelf);
+
+            GameManager.Instance.ObjectiveManager.GrantObjectiveXP(ObjectiveNames.Crystal);
+            Assert.True(Complete(ObjectiveNames.Crystal));
+            Assert.Equal(2, GameManager.Instance.CurrentLVL);
+            Assert.True(notice.activeSelf);
+            game.Do("wait 1");
+            game.Pick();
+            game.Do("wait 0.1");
+            Assert.Equal(0f, Object.FindObjectsOfType<UIObjectiveIndicator>()[2].CanvasGroup.alpha);
+            game.Do("wait 5");
+            Assert.False(notice.activeSelf);
+        }
+
+        [Fact]
+        public void With_every_objective_done_the_list_adds_the_ship_and_walking_into_it_wins()
+        {
+            using var game = Level.Quiet("Terra");
+            Level.GoTo(game, 0f, -4f);
+            Level.GoTo(game, 0f, -0.5f);
+            game.Do("wait 1");
+            Assert.DoesNotContain("menu: Win", game.Screen());
+
+            Level.GoTo(game, 0f, -4f);
+            GameManager.Instance.ObjectiveManager.GrantObjectiveXP(ObjectiveNames.ZonePayload);
+            GameManager.Instance.ObjectiveManager.GrantObjectiveXP(ObjectiveNames.Defend);
+            game.Do("wait 1");
+            game.Pick();
+            game.Do("wait 1");
+            game.Pick();
+            Assert.Contains("Go back to your ship!", game.Screen());
+
+            Level.GoTo(game, 0f, -0.5f);
+            game.Do("wait 3.5");
+            Assert.Contains("menu: Win", game.Screen());
+            Assert.True(GameManager.Instance.IntroShipController.transform.position.y > 10f);
+            Assert.True(GameManager.Instance.IsGameEnded);
+        }
     }
 }
