@@ -123,7 +123,7 @@ namespace Tests
             Assert.Contains("[sound] SimonSays(Clone) (SFX)", game.Output);
             Assert.Single(sequence);
 
-            game.Do("wait " + (2f + 1.2f + simon.inputTimeout));
+            game.Do("wait " + (4.8f + simon.inputTimeout));
             Assert.Single(sequence);
             Assert.False(simon.AcceptingInput);
 
