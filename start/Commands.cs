@@ -94,6 +94,14 @@ namespace Start
             Engine.Frame();
         }
 
+        static string Colour(Color c)
+        {
+            var names = new[] { ("red", Color.red), ("green", Color.green), ("blue", Color.blue), ("yellow", Color.yellow), ("black", Color.black) };
+            foreach (var (name, named) in names)
+                if (Mathf.Abs(c.r - named.r) + Mathf.Abs(c.g - named.g) + Mathf.Abs(c.b - named.b) < 0.1f) return " " + name;
+            return c.r + c.g + c.b > 2.9f ? "" : $" ({c.r:F2}, {c.g:F2}, {c.b:F2})";
+        }
+
         /// <summary>What the screen shows: menus, texts, sliders, buttons, and the world in view.</summary>
         public static string Screen()
         {
@@ -121,7 +129,7 @@ namespace Start
                 foreach (var r in Active<SpriteRenderer>().Where(r => r.enabled && r.isVisible))
                 {
                     Vector3 p = r.transform.position;
-                    text.AppendLine($"sees: {Label(r.transform.root.gameObject == r.gameObject ? r.gameObject : r.transform.root.gameObject)}/{Label(r.gameObject)} at ({p.x:F1}, {p.y:F1})");
+                    text.AppendLine($"sees: {Label(r.transform.root.gameObject)}/{Label(r.gameObject)} at ({p.x:F1}, {p.y:F1}){Colour(r.color)}");
                 }
             }
             return text.ToString();

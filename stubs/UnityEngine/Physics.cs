@@ -73,7 +73,6 @@ namespace UnityEngine
         public Vector2 linearVelocity { get; set; }
         public Vector2 position => transform.position;
         public bool freezeRotation { get; set; }
-        public float mass { get => _mass; set => _mass = value; }
 
         public void AddForce(Vector2 force, ForceMode2D mode) =>
             linearVelocity += force / _mass * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime);
@@ -84,7 +83,6 @@ namespace UnityEngine
         public Collider2D collider { get; internal set; }
         public float distance { get; internal set; }
         public Vector2 normal { get; internal set; }
-        public Vector2 point { get; internal set; }
 
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
@@ -220,7 +218,6 @@ namespace UnityEngine
                 {
                     collider = c,
                     distance = hi,
-                    point = contact,
                     normal = normal == Vector2.zero ? -dir : normal
                 };
             }

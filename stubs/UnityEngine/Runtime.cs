@@ -84,8 +84,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 1920;
-        public static int height { get; set; } = 1080;
+        public static int width => 1920;
+        public static int height => 1080;
     }
 
     public static class Gizmos
@@ -192,8 +192,7 @@ namespace UnityEngine
 
     public sealed class ParticleSystem : Component
     {
-        public int PlayCount { get; private set; }
-        public void Play() => PlayCount++;
+        public void Play() { }
     }
 
     /// <summary>A 3D collider; the 2D game only switches it on and off.</summary>
@@ -248,7 +247,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => _bools[name] = value;
         public bool GetBool(string name) => _bools.TryGetValue(name, out var v) && v;
         public void SetFloat(string name, float value) => _floats[name] = value;
-        public float GetFloat(string name) => _floats.TryGetValue(name, out var v) ? v : 0f;
 
         public void Play(string stateName, int layer, float normalizedTime)
         {

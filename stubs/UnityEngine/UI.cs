@@ -9,7 +9,6 @@ using UnityEngine.Events;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     /// <summary>A call wired in the scene: a public method of the target, with an optional object argument.</summary>
     [Serializable]
@@ -26,8 +25,6 @@ namespace UnityEngine.Events
 
         public void AddPersistentListener(Object target, string methodName, Object argument = null) =>
             _persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
-
-        public abstract void RemoveAllListeners();
 
         protected void InvokePersistent(object dynamicArgument, bool hasDynamicArgument)
         {
@@ -49,7 +46,7 @@ namespace UnityEngine.Events
         readonly List<UnityAction> _calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => _calls.Add(call);
-        public override void RemoveAllListeners() => _calls.Clear();
+        public void RemoveAllListeners() => _calls.Clear();
 
         public void Invoke()
         {
@@ -60,16 +57,7 @@ namespace UnityEngine.Events
 
     public class UnityEvent<T0> : UnityEventBase
     {
-        readonly List<UnityAction<T0>> _calls = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) => _calls.Add(call);
-        public override void RemoveAllListeners() => _calls.Clear();
-
-        public void Invoke(T0 arg0)
-        {
-            InvokePersistent(arg0, true);
-            foreach (var call in _calls.ToList()) call(arg0);
-        }
+        public void Invoke(T0 arg0) => InvokePersistent(arg0, true);
     }
 }
 
