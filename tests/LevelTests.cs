@@ -215,14 +215,33 @@ namespace Tests
         }
 
         [Fact]
-        public void Melee_enemies_seek_round_obstacles_and_hurt_the_player_in_range()
+        public void The_spawner_ramps_its_rate_and_unlocks_ranged_enemies_later()
+        {
+            using var game = new Game();
+            game.Land();
+            game.Pick();
+            game.Do("wait 8");
+            Assert.All(Object.FindObjectsOfType<EnemyHealth>(), e => Assert.Equal("Slime(Clone)", e.name));
+
+            int before = Object.FindObjectsOfType<EnemyHealth>().Length;
+            Game.Find<EnemySpawner2D>().ElapsedTime = 1200f;
+            game.Do("wait 3");
+            var enemies = Object.FindObjectsOfType<EnemyHealth>();
+            Assert.True(enemies.Length >= before + 20, $"{before} -> {enemies.Length}");
+            Assert.Contains(enemies, e => e.name == "Spitter(Clone)");
+        }
+
+        [Fact]
+        public void Melee_enemies_seek_round_obstacles_keep_apart_and_hurt_the_player_in_range()
         {
             using var game = Level.Quiet();
             game.Do("move -1 1", "wait 3.3", "move 0 0");
             var enemy = Level.Spawn(Start.Assets.MeleeEnemy, -23f, 10f);
+            var twin = Level.Spawn(Start.Assets.MeleeEnemy, -23f, 10.1f);
             game.Do("wait 6");
 
-            Assert.InRange(Vector3.Distance(enemy.transform.position, GameManager.Instance.Player.transform.position), 0f, 1.2f);
+            Assert.InRange(Vector3.Distance(enemy.transform.position, GameManager.Instance.Player.transform.position), 0f, 2f);
+            Assert.True(Vector3.Distance(enemy.transform.position, twin.transform.position) > 0.5f);
             Assert.True(GameManager.Instance.GetPlayerStats().Health < 100);
             Assert.Contains("[sound] PlayerHurt (SFX)", game.Output);
         }
