@@ -109,7 +109,7 @@ public class ObjectiveShrine : MonoBehaviour, IObjectiveInfo
 
         Debug.Log($"✨ Orb returned ({returnedOrbs}/{orbCount})");
 
-        // Once an orb gets back, play the OrbRetrieved sound
+        // Once an orb gets back, play the ReturnOrb sound
          AudioManager.Instance.PlayGlobalSFX(GlobalSound.ReturnOrb);
 
 
