@@ -61,7 +61,13 @@ namespace UnityEngine
             try { build(); }
             finally { Loading = false; }
 
-            foreach (var go in s_objects.ToList())
+            Wake(s_objects.ToList());
+        }
+
+        /// <summary>Awake and OnEnable for the scripts of the active objects among these.</summary>
+        static void Wake(List<GameObject> objects)
+        {
+            foreach (var go in objects)
             {
                 if (go._destroyed || !go.activeInHierarchy) continue;
                 foreach (var b in go._components.OfType<MonoBehaviour>().ToList()) Activate(b);
@@ -169,12 +175,9 @@ namespace UnityEngine
                     b._started = true;
                     Send(b, "Start");
                 }
-                if (s_pendingStart.Count == 0)
-                {
-                    s_pendingStart.AddRange(deferred);
-                    return;
-                }
+                bool queuedMore = s_pendingStart.Count > 0;
                 s_pendingStart.AddRange(deferred);
+                if (!queuedMore) return;
             }
         }
 
@@ -210,11 +213,7 @@ namespace UnityEngine
         internal static void EnabledChanged(Behaviour behaviour)
         {
             if (!(behaviour is MonoBehaviour b) || Loading || !b._awoken || !b.gameObject._inScene || !b.gameObject.activeInHierarchy) return;
-            if (b.enabled)
-            {
-                Send(b, "OnEnable");
-                if (!b._started) s_pendingStart.Add(b);
-            }
+            if (b.enabled) Activate(b);
             else Send(b, "OnDisable");
         }
 
@@ -386,7 +385,7 @@ namespace UnityEngine
 
         #region Instantiate
 
-        internal static T Instantiate<T>(T original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation) where T : Object
+        internal static T Instantiate<T>(T original, Transform parent, Vector3? position, Quaternion? rotation) where T : Object
         {
             var source = original as GameObject ?? ((Component)(Object)original).gameObject;
             var map = new Dictionary<Object, Object>();
@@ -412,14 +411,7 @@ namespace UnityEngine
             }
 
             SetInScene(clone, parent == null || parent.gameObject._inScene);
-            if (!Loading && clone._inScene)
-            {
-                foreach (var go in Subtree(clone))
-                {
-                    if (!go.activeInHierarchy) continue;
-                    foreach (var b in go._components.OfType<MonoBehaviour>().ToList()) Activate(b);
-                }
-            }
+            if (!Loading && clone._inScene) Wake(Subtree(clone));
             return original is GameObject ? (T)(Object)clone : (T)map[original];
         }
 

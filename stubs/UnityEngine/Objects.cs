@@ -36,11 +36,11 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object =>
-            Engine.Instantiate(original, parent, false, null, null);
+            Engine.Instantiate(original, parent, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            Engine.Instantiate(original, null, true, position, rotation);
+            Engine.Instantiate(original, null, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            Engine.Instantiate(original, parent, true, position, rotation);
+            Engine.Instantiate(original, parent, position, rotation);
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
@@ -78,8 +78,6 @@ namespace UnityEngine
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy =>
             _activeSelf && (_transform._parent == null || _transform._parent.gameObject.activeInHierarchy);
-
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
