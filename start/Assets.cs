@@ -96,15 +96,7 @@ namespace Start
             rangedBehaviour.StraightProjectilePrefab = library.StraightProjectilePrefab;
             rangedBehaviour.SinusoidalProjectilePrefab = library.SinusoidalProjectilePrefab;
             rangedBehaviour.LShapeProjectilePrefab = library.LShapeProjectilePrefab;
-            foreach (ProjectileSpread spread in Enum.GetValues(typeof(ProjectileSpread)))
-                foreach (var tier in new[] { "Fast", "Slow" })
-                {
-                    string skinName = spread + "_" + tier;
-                    var skin = Go(skinName, rangedVisuals.transform);
-                    Art(skin, skinName);
-                    Go("MuzzlePoint", skin.transform, 0.5f);
-                    library.RangedSkins.Add(Skin(skinName, true, spread, MeleePattern.Arc, tier));
-                }
+            AddSkins<ProjectileSpread>(rangedVisuals.transform, library.RangedSkins, skin => Go("MuzzlePoint", skin, 0.5f));
             Add<WeaponController>(ranged, ("_spriteRenderer", rangedVisuals.transform.GetChild(0).GetComponent<SpriteRenderer>()));
             library.RangedWeaponBasePrefab = ranged;
 
@@ -112,33 +104,36 @@ namespace Start
             var meleeVisuals = Go("Visuals", melee.transform);
             var meleeBehaviour = Add<MeleeWeaponBehavior>(melee);
             meleeBehaviour.VisualParent = meleeVisuals.transform;
-            foreach (MeleePattern pattern in Enum.GetValues(typeof(MeleePattern)))
-                foreach (var tier in new[] { "Fast", "Slow" })
-                {
-                    string skinName = pattern + "_" + tier;
-                    var skin = Go(skinName, meleeVisuals.transform);
-                    Art(skin, skinName);
-                    var pivot = Go("SwingPivot", skin.transform);
-                    var origin = Go("AttackOrigin", pivot.transform, 0.8f);
-                    Box(origin, 1.6f, 0.5f, true, 0.4f);
-                    Add<MeleeHitboxHandler>(origin);
-                    library.MeleeSkins.Add(Skin(skinName, false, ProjectileSpread.Straight, pattern, tier));
-                }
+            AddSkins<MeleePattern>(meleeVisuals.transform, library.MeleeSkins, skin =>
+            {
+                var origin = Go("AttackOrigin", Go("SwingPivot", skin).transform, 0.8f);
+                Box(origin, 1.6f, 0.5f, true, 0.4f);
+                Add<MeleeHitboxHandler>(origin);
+            });
             Add<WeaponController>(melee, ("_spriteRenderer", meleeVisuals.transform.GetChild(0).GetComponent<SpriteRenderer>()));
             library.MeleeWeaponBasePrefab = melee;
             return library;
         }
 
-        static WeaponSkinDefinition Skin(string childName, bool isRanged, ProjectileSpread spread, MeleePattern pattern, string tier)
+        /// <summary>A skin child per shape and fire-rate tier, named "Shape_Tier", with its skin definition.</summary>
+        static void AddSkins<TShape>(Transform visuals, List<WeaponSkinDefinition> skins, Action<Transform> dress) where TShape : struct, Enum
         {
-            var skin = ScriptableObject.CreateInstance<WeaponSkinDefinition>();
-            skin.name = childName;
-            skin.IsRanged = isRanged;
-            skin.SpreadMode = spread;
-            skin.MeleePattern = pattern;
-            skin.FireRateTier = tier;
-            skin.SkinChildName = childName;
-            return skin;
+            foreach (TShape shape in Enum.GetValues(typeof(TShape)))
+                foreach (var tier in new[] { "Fast", "Slow" })
+                {
+                    string skinName = shape + "_" + tier;
+                    var skin = Go(skinName, visuals);
+                    Art(skin, skinName);
+                    dress(skin.transform);
+                    var definition = ScriptableObject.CreateInstance<WeaponSkinDefinition>();
+                    definition.name = skinName;
+                    definition.IsRanged = shape is ProjectileSpread;
+                    if (shape is ProjectileSpread spread) definition.SpreadMode = spread;
+                    if (shape is MeleePattern pattern) definition.MeleePattern = pattern;
+                    definition.FireRateTier = tier;
+                    definition.SkinChildName = skinName;
+                    skins.Add(definition);
+                }
         }
 
         static GameObject Projectile<T>(string name) where T : ProjectileBase

@@ -12,9 +12,8 @@ namespace Tests
     {
         static Button[] Cards() => Object.FindObjectsOfType<UIPickWeapon>().Select(p => p.Button).ToArray();
 
-        static List<LevelUpOption> Shown() => (List<LevelUpOption>)typeof(UILevelUpMenu)
-            .GetField("_currentDisplayedOptions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .GetValue(GameManager.Instance.UIManager.LevelUpMenu);
+        static List<LevelUpOption> Shown() =>
+            Level.Private<List<LevelUpOption>>(GameManager.Instance.UIManager.LevelUpMenu, "_currentDisplayedOptions");
 
         [Fact]
         public void The_ship_lands_from_below_the_view_and_only_then_the_player_shows_and_moves()
