@@ -110,7 +110,7 @@ namespace Start
             foreach (var menu in Active<MenuManager>())
                 if (menu.ActiveUI) text.AppendLine($"menu: {Label(menu.ActiveUI)}");
             foreach (var t in Active<TMP_Text>())
-                if (t.GetComponentInParent<Button>() == null && t.text.Length > 0)
+                if (t.GetComponentInParent<Button>() == null && t.GetComponentInParent<CanvasGroup>()?.alpha != 0f && t.text.Length > 0)
                     text.AppendLine("text: " + t.text.TrimEnd('\n').Replace("\n", " | "));
             foreach (var s in Active<Slider>())
                 text.AppendLine($"slider: {Label(s.gameObject)} = {s.value.ToString("0.###", CultureInfo.InvariantCulture)}");

@@ -237,6 +237,8 @@ namespace Tests
             Assert.Matches("text: Zone Progress: 0.0/\\d+ seconds \\| KillZone Progress: 0/\\d kills \\| Crystal HP: (\\d+)/\\1", game.Screen());
             var indicators = Object.FindObjectsOfType<UIObjectiveIndicator>();
             Assert.Equal(new[] { 0f, 0f, 1f }, indicators.Select(i => i.CanvasGroup.alpha));
+            Assert.Contains("text: -> Crystal", game.Screen());
+            Assert.DoesNotContain("text: -> Zone", game.Screen());
             var notice = Level.Private<GameObject>(GameManager.Instance.UIManager, "_completeObjectiveNotification");
             Assert.False(notice.activeSelf);
 

@@ -199,7 +199,7 @@ public class UIObjectiveElements : MonoBehaviour
 
             indicator.IconObject = Instantiate(iconObj, indicator.transform);
 
-            var textMesh = indicator.IconObject.GetComponentInChildren<TMP_Text>();
+            var textMesh = indicator.IconObject.GetComponentInChildren<TMP_Text>(true);
             if (textMesh != null)
             {
                 string text = _debugTextDict[objective.Name()];
