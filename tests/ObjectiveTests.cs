@@ -120,7 +120,7 @@ namespace Tests
             Press(game, (sequence[0] + 1) % 4);
             game.Do("wait 0.1");
             Assert.False(simon.AcceptingInput);
-            Assert.Contains("[sound] SimonSays(Clone) (SFX)", game.Output);
+            Assert.Contains("[sound] Incorrect (SFX)", game.Output);
             Assert.Single(sequence);
 
             game.Do("wait " + (4.8f + simon.inputTimeout));
@@ -195,7 +195,7 @@ namespace Tests
             enemy.GetComponent<EnemyMovement>().enabled = false;
             game.Do("wait 0.5");
             Assert.Equal(0f, Level.Private<float>(defense, "defenseTimer"));
-            Assert.Contains("[sound] DefenseFailure(Clone) (SFX)", game.Output);
+            Assert.Contains("[sound] DefenseFailure (SFX)", game.Output);
 
             enemy.GetComponent<EnemyHealth>().TakeDamage(50);
             game.Do("wait " + (defense.defenseDuration - 1));

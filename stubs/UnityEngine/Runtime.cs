@@ -320,7 +320,7 @@ namespace UnityEngine
         {
             _playing = true;
             _startedAt = Engine.RealTime;
-            if (_clip != null) Console.WriteLine($"[sound] {name} ({(_group != null ? _group.name : "no group")})");
+            if (_clip != null) Console.WriteLine($"[sound] {_clip.name} ({(_group != null ? _group.name : "no group")})");
         }
 
         public void Stop() => _playing = false;
