@@ -234,11 +234,12 @@ namespace Tests
         public void A_completed_objective_grants_XP_is_marked_shows_the_notice_and_the_UI_lists_and_points_at_objectives()
         {
             using var game = Level.Quiet();
-            Assert.Matches("text: Zone Progress: 0.0/\\d+ seconds \\| KillZone Progress: 0/\\d kills \\| Crystal HP: (\\d+)/\\1", game.Screen());
+            string screen = game.Screen();
+            Assert.Matches("text: Zone Progress: 0.0/\\d+ seconds \\| KillZone Progress: 0/\\d kills \\| Crystal HP: (\\d+)/\\1", screen);
             var indicators = Object.FindObjectsOfType<UIObjectiveIndicator>();
             Assert.Equal(new[] { 0f, 0f, 1f }, indicators.Select(i => i.CanvasGroup.alpha));
-            Assert.Contains("text: -> Crystal", game.Screen());
-            Assert.DoesNotContain("text: -> Zone", game.Screen());
+            Assert.Contains("text: -> Crystal", screen);
+            Assert.DoesNotContain("text: -> Zone", screen);
             var notice = Level.Private<GameObject>(GameManager.Instance.UIManager, "_completeObjectiveNotification");
             Assert.False(notice.activeSelf);
 
