@@ -5,6 +5,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 namespace Start
 {
@@ -60,9 +61,6 @@ namespace Start
         /// <summary>Names as the screen shows them, without the "(Clone)" that Instantiate adds.</summary>
         static string Label(GameObject go) => go.name.Replace("(Clone)", "");
 
-        static T[] Active<T>() => Engine.SceneObjects().Where(g => g && g.activeInHierarchy)
-            .SelectMany(g => g.GetComponents<T>()).ToArray();
-
         static void Click(string[] args)
         {
             int number = 1;
@@ -72,7 +70,7 @@ namespace Start
                 args = args.Take(args.Length - 1).ToArray();
             }
             string name = string.Join(" ", args);
-            var buttons = Active<Button>().Where(b => Label(b.gameObject) == name).ToArray();
+            var buttons = Object.FindObjectsOfType<Button>().Where(b => Label(b.gameObject) == name).ToArray();
             if (number < 1 || number > buttons.Length || !buttons[number - 1].interactable || !buttons[number - 1].enabled)
             {
                 Console.WriteLine($"Button '{name}' {number} can't be clicked.");
@@ -84,7 +82,7 @@ namespace Start
 
         static void Slide(string name, float value)
         {
-            var slider = Active<Slider>().FirstOrDefault(s => Label(s.gameObject) == name);
+            var slider = Object.FindObjectsOfType<Slider>().FirstOrDefault(s => Label(s.gameObject) == name);
             if (slider == null)
             {
                 Console.WriteLine($"Slider '{name}' isn't on the screen.");
@@ -107,14 +105,14 @@ namespace Start
         {
             var text = new System.Text.StringBuilder();
             text.AppendLine($"scene: {Engine.ActiveScene}");
-            foreach (var menu in Active<MenuManager>())
+            foreach (var menu in Object.FindObjectsOfType<MenuManager>())
                 if (menu.ActiveUI) text.AppendLine($"menu: {Label(menu.ActiveUI)}");
-            foreach (var t in Active<TMP_Text>())
+            foreach (var t in Object.FindObjectsOfType<TMP_Text>())
                 if (t.GetComponentInParent<Button>() == null && t.GetComponentInParent<CanvasGroup>()?.alpha != 0f && t.text.Length > 0)
                     text.AppendLine("text: " + t.text.TrimEnd('\n').Replace("\n", " | "));
-            foreach (var s in Active<Slider>())
+            foreach (var s in Object.FindObjectsOfType<Slider>())
                 text.AppendLine($"slider: {Label(s.gameObject)} = {s.value.ToString("0.###", CultureInfo.InvariantCulture)}");
-            var buttons = Active<Button>();
+            var buttons = Object.FindObjectsOfType<Button>();
             foreach (var b in buttons)
             {
                 int number = buttons.Where(o => Label(o.gameObject) == Label(b.gameObject)).ToList().IndexOf(b) + 1;
@@ -126,7 +124,7 @@ namespace Start
             {
                 Vector3 c = cam.transform.position;
                 text.AppendLine($"view centre: ({c.x:F1}, {c.y:F1})");
-                foreach (var r in Active<SpriteRenderer>().Where(r => r.enabled && r.isVisible))
+                foreach (var r in Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.enabled && r.isVisible))
                 {
                     Vector3 p = r.transform.position;
                     text.AppendLine($"sees: {Label(r.transform.root.gameObject)}/{Label(r.gameObject)} at ({p.x:F1}, {p.y:F1}){Colour(r.color)}");

@@ -74,9 +74,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The objects of the loaded scene, active or not.</summary>
-        public static IReadOnlyList<GameObject> SceneObjects() => s_objects;
-
         internal static IEnumerable<GameObject> ActiveObjects() =>
             s_objects.Where(g => !g._destroyed && g.activeInHierarchy).ToList();
 
@@ -99,17 +96,8 @@ namespace UnityEngine
             }
         }
 
-        static List<GameObject> Subtree(GameObject root)
-        {
-            var list = new List<GameObject>();
-            void Walk(Transform t)
-            {
-                list.Add(t.gameObject);
-                foreach (var c in t._children) Walk(c);
-            }
-            Walk(root.transform);
-            return list;
-        }
+        static List<GameObject> Subtree(GameObject root) =>
+            root.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).ToList();
 
         #endregion
 
@@ -319,10 +307,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Calls the method on every script of the object, as an animation event does.</summary>
-        internal static void SendMessage(GameObject go, string method)
+        /// <summary>Calls the method on every script of the object, as an animation event or a trigger does.</summary>
+        internal static void SendMessage(GameObject go, string method, object arg = null)
         {
-            foreach (var b in go._components.OfType<MonoBehaviour>().ToList()) Send(b, method);
+            foreach (var b in go._components.OfType<MonoBehaviour>().ToList()) Send(b, method, arg);
         }
 
         #endregion

@@ -253,15 +253,15 @@ namespace UnityEngine
         {
             if (pair.a && pair.b && pair.a.gameObject && pair.b.gameObject)
             {
-                foreach (var s in pair.a.gameObject._components.OfType<MonoBehaviour>().ToList()) Engine.Send(s, message, pair.b);
+                Engine.SendMessage(pair.a.gameObject, message, pair.b);
                 if (!pair.a || !pair.b) return;
-                foreach (var s in pair.b.gameObject._components.OfType<MonoBehaviour>().ToList()) Engine.Send(s, message, pair.a);
+                Engine.SendMessage(pair.b.gameObject, message, pair.a);
             }
             else if (message == "OnTriggerExit2D")
             {
                 var (alive, gone) = pair.a ? (pair.a, pair.b) : (pair.b, pair.a);
                 if (!alive || !alive.gameObject) return;
-                foreach (var s in alive.gameObject._components.OfType<MonoBehaviour>().ToList()) Engine.Send(s, message, gone);
+                Engine.SendMessage(alive.gameObject, message, gone);
             }
         }
     }
