@@ -19,7 +19,7 @@ namespace Tests
         public void The_ship_lands_from_below_the_view_and_only_then_the_player_shows_and_moves()
         {
             using var game = new Game();
-            game.Do("click Play", "click Mars", "click Next", "click Astronaut", "click Start", "wait 0.1");
+            game.Enter(character: "Astronaut");
             var player = GameManager.Instance.Player;
             var ship = GameManager.Instance.IntroShipController;
             Assert.True(Camera.main.WorldToViewportPoint(ship.transform.position).y < 0f);
@@ -39,7 +39,7 @@ namespace Tests
         public void A_level_up_stops_time_shows_each_generation_read_only_and_the_last_pickable()
         {
             using var game = new Game();
-            game.Do("click Play", "click Mars", "click Next", "click Knight", "click Start", "wait 0.1");
+            game.Enter();
             Game.Named("Enemy Manager").SetActive(false);
             var clickable = new List<bool>();
             Game.Find<WeaponGA.GARunner>().OnOffersReady += (o, more) => clickable.Add(Cards().Any(c => c.gameObject.activeSelf && c.interactable));

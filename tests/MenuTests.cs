@@ -35,7 +35,7 @@ namespace Tests
         public void Start_loads_the_chosen_level_with_the_characters_visual_and_stats()
         {
             using var game = new Game();
-            game.Do("click Play", "click Terra", "click Next", "click Ghost", "click Start", "wait 0.1");
+            game.Enter("Terra", "Ghost");
 
             Assert.Contains("scene: Jungle", game.Screen());
             Assert.Equal(WeaponGA.LevelName.Terra, WeaponGA.RuntimeSelections.SelectedLevel);

@@ -44,9 +44,16 @@ namespace Tests
 
         public string Screen() => Commands.Screen();
 
-        /// <summary>From the main menu into the level, until the ship has landed and the first offers show.</summary>
-        public void Land(string planet = "Mars", string character = "Knight") =>
-            Do("click Play", "click " + planet, "click Next", "click " + character, "click Start", "wait 4");
+        /// <summary>From the main menu into the chosen level, a few frames in.</summary>
+        public void Enter(string planet = "Mars", string character = "Knight") =>
+            Do("click Play", "click " + planet, "click Next", "click " + character, "click Start", "wait 0.1");
+
+        /// <summary>Into the level, until the ship has landed and the first offers show.</summary>
+        public void Land(string planet = "Mars", string character = "Knight")
+        {
+            Enter(planet, character);
+            Do("wait 3.9");
+        }
 
         /// <summary>Picks the last generation's first card.</summary>
         public void Pick(int card = 1) => Do("click Card " + card);
@@ -79,7 +86,7 @@ namespace Tests
         public static Game Quiet(string planet = "Mars", string character = "Astronaut", bool pick = false)
         {
             var game = new Game();
-            game.Do("click Play", "click " + planet, "click Next", "click " + character, "click Start", "wait 0.1");
+            game.Enter(planet, character);
             Game.Named("Enemy Manager").SetActive(false);
             game.Do("wait 4");
             if (pick) game.Pick();

@@ -13,7 +13,7 @@ namespace Tests
         static List<(List<string> offers, bool more)> RunLevelUp()
         {
             using var game = new Game();
-            game.Do("click Play", "click Mars", "click Next", "click Knight", "click Start", "wait 0.1");
+            game.Enter();
             var generations = new List<(List<string>, bool)>();
             Game.Find<GARunner>().OnOffersReady += (offers, more) =>
                 generations.Add((offers.Select(o => JsonSerializer.Serialize(o, Fields)).ToList(), more));
