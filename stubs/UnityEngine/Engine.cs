@@ -447,12 +447,12 @@ namespace UnityEngine
         {
             foreach (var f in SerializedFields(source.GetType()))
             {
-                var value = DeepCopy(f.GetValue(source), f.FieldType, map, depth);
+                var value = DeepCopy(f.GetValue(source), map, depth);
                 if (!ReferenceEquals(value, Skip)) f.SetValue(target, value);
             }
         }
 
-        static object DeepCopy(object value, Type type, Dictionary<Object, Object> map, int depth)
+        static object DeepCopy(object value, Dictionary<Object, Object> map, int depth)
         {
             if (value == null) return null;
             if (value is Object o) return map.TryGetValue(o, out var mapped) ? mapped : o;
@@ -462,13 +462,13 @@ namespace UnityEngine
             if (value is Array array)
             {
                 var copy = Array.CreateInstance(t.GetElementType(), array.Length);
-                for (int i = 0; i < array.Length; i++) copy.SetValue(DeepCopy(array.GetValue(i), t.GetElementType(), map, depth + 1), i);
+                for (int i = 0; i < array.Length; i++) copy.SetValue(DeepCopy(array.GetValue(i), map, depth + 1), i);
                 return copy;
             }
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(t);
-                foreach (var item in (IList)value) list.Add(DeepCopy(item, t.GetGenericArguments()[0], map, depth + 1));
+                foreach (var item in (IList)value) list.Add(DeepCopy(item, map, depth + 1));
                 return list;
             }
             if (t.IsValueType)
