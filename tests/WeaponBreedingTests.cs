@@ -29,7 +29,7 @@ namespace Tests
             Assert.Equal(new GASettings().Generations, run.Count);
             for (int g = 0; g < run.Count; g++)
             {
-                Assert.Equal(4 * (g + 1), run[g].offers.Count);
+                Assert.Equal(4, run[g].offers.Count);
                 Assert.Equal(g < run.Count - 1, run[g].more);
             }
             Assert.Equal(run.Select(r => r.offers), RunLevelUp().Select(r => r.offers));

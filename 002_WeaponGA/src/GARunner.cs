@@ -62,12 +62,10 @@ namespace WeaponGA
 
         public IEnumerator RunGA()
         {
-            // Cleared only once here, so each generation appends to the same list and listeners
-            // receive all offers so far, not just the current generation's.
-            _currentOffers.Clear(); // Preps the offers for the handoff, we clear current ones first
-
             for (int gen = 1, gens = Settings.Generations; gen <= gens; gen++)
             {
+                _currentOffers.Clear(); // Preps the offers for the handoff, we clear current ones first
+
                 _engine.EvolveOneGeneration(_ctx);   // selection → crossover → mutate → elitism
                 // EvolveOneGeneration evaluates before breeding, so the cache would otherwise hold
                 // the old population's scores.
