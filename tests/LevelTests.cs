@@ -141,14 +141,18 @@ namespace Tests
 
         [Theory]
         [InlineData(ProjectileSpread.Shotgun, "Bullet", 5)]
+        [InlineData(ProjectileSpread.Shotgun, "Bullet", 1)]
         [InlineData(ProjectileSpread.Sinusoidal, "WaveBullet", 1)]
         [InlineData(ProjectileSpread.LShape, "BentBullet", 1)]
-        public void Each_spread_fires_its_own_projectiles(ProjectileSpread spread, string projectile, int count)
+        public void Each_spread_fires_its_own_projectiles_and_a_shotgun_splits_its_damage_over_them(ProjectileSpread spread, string projectile, int count)
         {
             using var game = Level.Quiet();
-            Level.Equip(Level.Config(WeaponType.Ranged, spread, cooldown: 2f));
+            var cfg = Level.Config(WeaponType.Ranged, spread, cooldown: 2f);
+            cfg.Shotgun_PelletCount = count;
+            var weapon = Level.Equip(cfg).GetComponent<RangedWeaponBehavior>();
             game.Do("wait 0.1");
             Assert.Equal(count, Level.Count(projectile));
+            Assert.Equal(cfg.Damage / count, weapon.Damage);
         }
 
         [Fact]

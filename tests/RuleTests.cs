@@ -46,7 +46,7 @@ namespace Tests
             cfg.Shotgun_PelletCount = 4;
             var shotgun = assembler.BuildWeaponInstance(cfg, null);
             var ranged = shotgun.GetComponent<RangedWeaponBehavior>();
-            Assert.Equal((10, 0.3f, 4), (ranged.Damage, ranged.CooldownSeconds, ranged.PelletCount), new ToleranceComparer());
+            Assert.Equal((7, 0.3f, 4), (ranged.Damage, ranged.CooldownSeconds, ranged.PelletCount), new ToleranceComparer());
             Assert.Equal("Shotgun_Fast", shotgun.GetComponent<WeaponController>().SpriteRenderer.sprite.name);
             Assert.Single(ranged.VisualParent.GetComponentsInChildren<SpriteRenderer>());
 
