@@ -72,6 +72,7 @@ namespace Tests
             var line = Assert.Single(File.ReadAllLines(Path.Combine(game.DataPath, "ChosenUpgrades.jsonl")));
             Assert.Contains("\"type\":\"new_weapon\"", line);
             Assert.Contains("\"player_level\":2", line);
+            Assert.Contains("\"Damage\":" + offered.Damage, line);
         }
 
         static float Read(UpgradeOffer offer) => (float)typeof(LevelUpOfferComposer)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
+using Newtonsoft.Json;
 
 /// <summary>
 /// Appends one JSON object per line to a file under the persistent data path that is never
@@ -22,8 +23,6 @@ public sealed class UpgradeLogger
         IReadOnlyList<WeaponController> inventory,
         WeaponGA.WeaponConfig chosen)
     {
-        // Anonymous types carry no serialization attribute, and JsonUtility handles only
-        // serializable types.
         var entry = new
         {
             timestamp = DateTime.UtcNow.ToString("o"),
@@ -167,7 +166,7 @@ public sealed class UpgradeLogger
     {
         try
         {
-            string json = JsonUtility.ToJson(obj);
+            string json = JsonConvert.SerializeObject(obj);
             // Lines are separated with "\n" on every platform, so each line is one record.
             File.AppendAllText(_path, json + "\n");
         }

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -64,12 +63,6 @@ namespace UnityEngine
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllLines(FilePath, prefs.Select(p => p.Key + "=" + p.Value.ToString("R", CultureInfo.InvariantCulture)));
         }
-    }
-
-    public static class JsonUtility
-    {
-        static readonly JsonSerializerOptions s_options = new JsonSerializerOptions { IncludeFields = true };
-        public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), s_options);
     }
 
     /// <summary>The legacy input; the start sets it from the player's typed commands.</summary>
