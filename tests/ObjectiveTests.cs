@@ -185,6 +185,23 @@ namespace Tests
         }
 
         [Fact]
+        public void A_shrine_with_fewer_orb_spots_than_rolled_orbs_completes_when_the_launched_ones_return()
+        {
+            using var game = Level.Quiet("Neptune");
+            var shrine = Objective<ObjectiveShrine>();
+            foreach (var spot in Object.FindObjectsOfType<Transform>().Where(t => t.name == "ObjSpawn").Skip(1)) Object.Destroy(spot.gameObject);
+            Level.GoTo(game, 0f, -10f);
+            game.Do("wait 3");
+            var orb = Assert.Single(shrine.spawnedOrbs);
+            Level.GoTo(game, orb.transform.position.x, orb.transform.position.y);
+            game.Do("wait 0.1");
+            Level.GoTo(game, 0f, -12.5f);
+            game.Do("wait 3");
+
+            Assert.True(Complete(ObjectiveNames.Shrine));
+        }
+
+        [Fact]
         public void Defense_holds_for_the_rolled_time_and_an_enemy_inside_resets_it()
         {
             using var game = Level.Quiet("Terra");

@@ -65,6 +65,8 @@ public class ObjectiveShrine : MonoBehaviour, IObjectiveInfo
 
         // Remove the shrine itself if accidentally named the same
         targets.RemoveAll(t => Vector3.Distance(t.position, transform.position) < 1f);
+        // A scene with fewer targets than the rolled count launches, and waits for, one orb each.
+        orbCount = Mathf.Min(orbCount, targets.Count);
 
         // Launch one orb per available target
         for (int i = 0; i < orbCount; i++)
@@ -95,13 +97,12 @@ public class ObjectiveShrine : MonoBehaviour, IObjectiveInfo
             yield return new WaitForSeconds(orbLaunchDelay);
         }
 
-        // This logs orbCount even when fewer orbs launched because targets ran out.
         Debug.Log($"🌀 Shrine launched {orbCount} orb(s)!");
     }
     
     /// <summary>
-    /// Completion compares returns against orbCount, not against the number of orbs spawned. If
-    /// targets ran short, returnedOrbs may never reach orbCount.
+    /// Completion compares returns against orbCount, which LaunchOrbs lowers to the number of
+    /// targets when they run short.
     /// </summary>
     public void OnOrbReturned()
     {
