@@ -159,6 +159,20 @@ namespace Tests
         }
     
         [Fact]
+        public void A_zone_payload_without_a_destination_is_escorted_ten_units_up()
+        {
+            using var game = Level.Quiet("Terra");
+            var objective = Objective<ObjectiveZonePayload>();
+            objective.payloadDestination = null;
+            Level.GoTo(game, 10f, 1f);
+            game.Do("wait 6.5");
+
+            Level.Follow(game, Game.Named("ZoneCart").transform, 8f);
+            Assert.True(Complete(ObjectiveNames.ZonePayload));
+            Assert.InRange(Game.Named("ZoneCart").transform.position.y, 9f, 10f);
+        }
+
+        [Fact]
         public void Shrine_orbs_launch_when_the_player_comes_near_and_each_is_carried_back()
         {
             using var game = Level.Quiet("Neptune");

@@ -196,7 +196,6 @@ public class ObjectiveZonePayload : MonoBehaviour, IObjectiveInfo
         payloadActive = true;
         startPos = spawnPos;
         // Without a destination, the target falls back to 10 units above the spawn point.
-        // HandlePayloadMovement still returns early while payloadDestination is null.
         destPos = (payloadDestination != null) ? payloadDestination.position : spawnPos + Vector3.up * 10f;
         currentProgress = 0f;
 
@@ -254,7 +253,7 @@ public class ObjectiveZonePayload : MonoBehaviour, IObjectiveInfo
     /// </summary>
     void HandlePayloadMovement()
 {
-    if (!payloadActive || payloadInstance == null || payloadDestination == null || player == null)
+    if (!payloadActive || payloadInstance == null || player == null)
         return;
 
     float distPlayerToPayload = Vector2.Distance(payloadInstance.transform.position, player.position);
