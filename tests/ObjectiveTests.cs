@@ -57,6 +57,8 @@ namespace Tests
             var payload = Objective<ObjectivePayload>();
             var path = Level.Private<List<Vector3>>(payload, "path");
             Assert.DoesNotContain(path, p => Mathf.Abs(p.x + 12f) < 2f && Mathf.Abs(p.y - 11f) < 2f);
+            // A pebble 0.2 off the first diagonal step, clear of the path's cells.
+            Start.Build.Circle(Start.Build.Go("Pebble", null, -11.64f, 6.64f, LayerMask.NameToLayer("Obstacles")), 0.05f, false);
 
             Level.GoTo(game, -12f, 4f);
             game.Do("wait 1");

@@ -89,8 +89,8 @@ public class ObjectivePayload : MonoBehaviour, IObjectiveInfo
 
     Vector3 target = path[pathIndex];
 
-    // Check for walls or unexpected obstacles
-    if (Physics2D.OverlapCircle(transform.position, 0.3f, obstacleMask))
+    // Check for walls or unexpected obstacles at the next path point
+    if (Physics2D.OverlapCircle(target, 0.3f, obstacleMask))
     {
       Debug.Log("🔄 Payload path blocked — recalculating...");
       ComputeNewPath(waypoints[currentWaypoint].position);
