@@ -261,9 +261,12 @@ namespace Tests
             Assert.True(lost > 0 && lost % 3 == 0);
 
             enemy.GetComponent<RangedAttack>().enabled = false;
+            enemy.GetComponent<RangedMovement>().animator = null;
             enemy.transform.position = new Vector3(1.5f, 0f, 0f);
             game.Do("wait 0.2");
             Assert.True(enemy.transform.position.x > 2f);
+            game.Do("wait 2");
+            Assert.InRange(enemy.transform.position.x, 4.5f, 7.5f);
         }
 
         [Fact]

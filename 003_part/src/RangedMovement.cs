@@ -100,7 +100,7 @@ public class RangedMovement : MonoBehaviour
         isDodging = true;
         dodgeTimer = dodgeCooldown;
 
-        animator.SetBool("isDodging", true);
+        if (animator) animator.SetBool("isDodging", true);
 
         // Face away from the player (dodge just for funsies)
         Vector3 scale = transform.localScale;
@@ -124,7 +124,7 @@ public class RangedMovement : MonoBehaviour
         }
 
         rb.linearVelocity = Vector2.zero;
-        animator.SetBool("isDodging", false);
+        if (animator) animator.SetBool("isDodging", false);
         isDodging = false;
     }
 
