@@ -87,6 +87,7 @@ public class UIObjectiveElements : MonoBehaviour
         string text = "";
         foreach (var info in _objectiveInfos)
         {
+            if (info == null) continue;
             text += info.StatusText() + '\n';
 
         }
@@ -98,6 +99,7 @@ public class UIObjectiveElements : MonoBehaviour
         {
             var ob = _objectiveInfos[i];
             var indic = _indicators[i];
+            if (ob == null) continue;
             Vector3 targetPos = ob.Transform().position;
 
             if (TargetOnScreen(_cam, targetPos))
