@@ -196,6 +196,7 @@ public class UIObjectiveElements : MonoBehaviour
             if (!iconObj)
             {
                 Debug.LogError("Icon Object not set for " + iconObj);
+                Destroy(indicator.gameObject);
                 continue;
             }
 
