@@ -242,5 +242,6 @@ public class UIObjectiveElements : MonoBehaviour
     private void OnDestroy()
     {
         GameManager.OnObjectiveChanged -= OnObjectiveChanged;
+        GameManager.OnScreenSizeChanged -= SetScreenData;
     }
 }
