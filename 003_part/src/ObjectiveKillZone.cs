@@ -86,11 +86,12 @@ public class ObjectiveKillZone : MonoBehaviour, IObjectiveInfo
         ringRenderer.endColor = ringColor;
 
         float radius = 1f;
-        // Radius uses only the x scale; any other collider shape gets a ring of radius 1.
+        // The ring is a child drawn in local space, so it already takes the zone's scale; any
+        // other collider shape gets a ring of radius 1.
         if (zoneCollider is CircleCollider2D circle)
-            radius = circle.radius * transform.localScale.x;
+            radius = circle.radius;
         else if (zoneCollider is BoxCollider2D box)
-            radius = Mathf.Max(box.size.x, box.size.y) * 0.5f * transform.localScale.x;
+            radius = Mathf.Max(box.size.x, box.size.y) * 0.5f;
 
         DrawCircle(radius, ringSegments);
     }
