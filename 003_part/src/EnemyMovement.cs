@@ -238,7 +238,7 @@ public class EnemyMovement : MonoBehaviour
         else
         {
             // Angled probes: use the committed side
-            dir = Perp((-avoidSign) * Perp(forward));
+            dir = (-avoidSign) * Perp(forward);
             if (Vector2.Dot(dir, forward) < 0) dir = -dir;
         }
 
