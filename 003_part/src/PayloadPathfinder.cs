@@ -125,8 +125,10 @@ public partial class PayloadPathfinder : MonoBehaviour
 
     private float Heuristic(Vector2Int a, Vector2Int b)
     {
-        // Manhattan distance, e.g. (0,0) to (3,2) gives 5.
-        return Mathf.Abs(a.x - b.x) + Mathf.Abs(a.y - b.y);
+        // Octile distance, the cost of straight and diagonal steps with nothing in the way, so it
+        // never overestimates; e.g. (0,0) to (3,2) gives 1 + 2 × 1.4 = 3.8.
+        int dx = Mathf.Abs(a.x - b.x), dy = Mathf.Abs(a.y - b.y);
+        return dx + dy - 0.6f * Mathf.Min(dx, dy);
     }
 
     private Vector2Int WorldToGrid(Vector3 world)
