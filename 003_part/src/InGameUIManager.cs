@@ -29,6 +29,7 @@ public class InGameUIManager : MonoBehaviour
     private GameObject _menuBeforePause;
     private ICanPause _pauser;
     private InputSystem_Actions _controls;
+    private Coroutine _notificationRoutine;
 
     #endregion
 
@@ -153,8 +154,9 @@ public class InGameUIManager : MonoBehaviour
         if(_completeObjectiveNotification != null)
         {
             _completeObjectiveNotification.SetActive(true);
-            // Hides after duration _notificationDuration
-            StartCoroutine(WaitThen(_notificationDuration, () =>
+            // Hides after duration _notificationDuration; a newer notification restarts the timer.
+            if (_notificationRoutine != null) StopCoroutine(_notificationRoutine);
+            _notificationRoutine = StartCoroutine(WaitThen(_notificationDuration, () =>
             {
                 _completeObjectiveNotification.SetActive(false);
             }));
