@@ -160,7 +160,8 @@ public class ObjectivePayload : MonoBehaviour, IObjectiveInfo
     objectiveCompleted = true;
 
     // animation back to non-moving
-    animator.SetBool("IsMoving", false);
+    if (animator != null)
+      animator.SetBool("IsMoving", false);
 
     // Grant XP
     GameManager.Instance.ObjectiveManager.GrantObjectiveXP(ObjectiveNames.Payload);
