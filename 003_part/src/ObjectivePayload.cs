@@ -188,12 +188,12 @@ public class ObjectivePayload : MonoBehaviour, IObjectiveInfo
     animator.SetFloat("MoveY", y);
     if (spriteRenderer != null)
     {
-      if (x > 0.05f)
+      if (x > 0.05f * movement.magnitude)
       {
         spriteRenderer.flipX = false;  // face right
         return;
       }
-      else if (x < -0.05f)
+      else if (x < -0.05f * movement.magnitude)
       {
         spriteRenderer.flipX = true;   // face left
         return;

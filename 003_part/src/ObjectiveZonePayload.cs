@@ -380,9 +380,9 @@ public class ObjectiveZonePayload : MonoBehaviour, IObjectiveInfo
         // Flip sprite horizontally
         if (spriteRenderer != null)
         {
-            if (moveX > 0.05f)
+            if (moveX > 0.05f * movement.magnitude)
                 spriteRenderer.flipX = false;  // facing right
-            else if (moveX < -0.05f)
+            else if (moveX < -0.05f * movement.magnitude)
                 spriteRenderer.flipX = true;   // facing left
         }
     }
