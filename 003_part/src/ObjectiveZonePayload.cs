@@ -130,10 +130,11 @@ public class ObjectiveZonePayload : MonoBehaviour, IObjectiveInfo
             HandlePayloadMovement();
 
         UpdateRings();
-        // The movement is measured on this objective's own transform, not on the spawned payload.
-        Vector3 movement = transform.position - lastPosition;
+        // Once spawned, the movement is measured on the payload, whose animator it drives.
+        Vector3 position = payloadInstance != null ? payloadInstance.transform.position : transform.position;
+        Vector3 movement = position - lastPosition;
         UpdateAnimation(movement);
-        lastPosition = transform.position;
+        lastPosition = position;
 
     }
 
@@ -192,6 +193,9 @@ public class ObjectiveZonePayload : MonoBehaviour, IObjectiveInfo
         payloadInstance = Instantiate(payloadPrefab, spawnPos, Quaternion.identity);
         // The payload is unparented so that its Lerp position is in world space.
         payloadInstance.transform.SetParent(null);
+        animator = payloadInstance.GetComponent<Animator>();
+        spriteRenderer = payloadInstance.GetComponent<SpriteRenderer>();
+        lastPosition = spawnPos;
 
         payloadActive = true;
         startPos = spawnPos;
@@ -360,7 +364,8 @@ public class ObjectiveZonePayload : MonoBehaviour, IObjectiveInfo
 
         // Movement threshold to avoid jitter drift
         const float movementEpsilon = 0.001f;
-        bool isMoving = movement.magnitude > movementEpsilon;
+        // A completed payload has stopped, whatever its last step was.
+        bool isMoving = !objectiveComplete && movement.magnitude > movementEpsilon;
 
         // Set IsMoving parameter
         animator.SetBool("IsMoving", isMoving);
