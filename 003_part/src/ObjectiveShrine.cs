@@ -71,12 +71,6 @@ public class ObjectiveShrine : MonoBehaviour, IObjectiveInfo
         // Launch one orb per available target
         for (int i = 0; i < orbCount; i++)
         {
-            if (targets.Count == 0)
-            {
-                // No valid spawn targets found
-                break;
-            }
-
             // Pick a random target
             Transform target = targets[Random.Range(0, targets.Count)];
             // Each target is removed once chosen, so no two orbs share a destination.
