@@ -161,8 +161,10 @@ public class MeleeWeaponBehavior : MonoBehaviour
             HitboxCollider.enabled = false;
         }
 
-        // Make sure origin pose did not drift
-        AttackOrigin.SetLocalPositionAndRotation(_attackOriginLocalPosDefault, _attackOriginLocalRotDefault);
+        // Make sure origin pose did not drift; a skin switched mid-swing to a name with no match
+        // leaves no origin
+        if (AttackOrigin != null)
+            AttackOrigin.SetLocalPositionAndRotation(_attackOriginLocalPosDefault, _attackOriginLocalRotDefault);
 
         // Cleared only after the pose is restored, so a new attack cannot start mid-motion.
         _isAttacking = false;
@@ -174,6 +176,8 @@ public class MeleeWeaponBehavior : MonoBehaviour
         _alreadyHit.Clear();
         _isAttacking = true;
 
+        // The thrust keeps moving the origin it started with, even if the skin is switched mid-way.
+        var origin = AttackOrigin;
         var basePos = _attackOriginLocalPosDefault;
         var baseRot = _attackOriginLocalRotDefault;
 
@@ -200,7 +204,7 @@ public class MeleeWeaponBehavior : MonoBehaviour
         while (t < travelTime)
         {
             float a = t / travelTime;
-            AttackOrigin.SetLocalPositionAndRotation(
+            origin.SetLocalPositionAndRotation(
                 Vector3.Lerp(basePos, extendedPos, a),
                 baseRot
             );
@@ -209,13 +213,13 @@ public class MeleeWeaponBehavior : MonoBehaviour
         }
 
         // Snaps to full extension because the loop stops with a < 1.
-        AttackOrigin.SetLocalPositionAndRotation(extendedPos, baseRot);
+        origin.SetLocalPositionAndRotation(extendedPos, baseRot);
 
         // Hold
         t = 0f;
         while (t < holdTime)
         {
-            AttackOrigin.SetLocalPositionAndRotation(extendedPos, baseRot);
+            origin.SetLocalPositionAndRotation(extendedPos, baseRot);
             t += Time.deltaTime;
             yield return null;
         }
@@ -231,7 +235,7 @@ public class MeleeWeaponBehavior : MonoBehaviour
         while (t < travelTime)
         {
             float a = t / travelTime;
-            AttackOrigin.SetLocalPositionAndRotation(
+            origin.SetLocalPositionAndRotation(
                 Vector3.Lerp(extendedPos, basePos, a),
                 baseRot
             );
@@ -240,7 +244,7 @@ public class MeleeWeaponBehavior : MonoBehaviour
         }
 
         // Ensure back at base
-        AttackOrigin.SetLocalPositionAndRotation(basePos, baseRot);
+        origin.SetLocalPositionAndRotation(basePos, baseRot);
 
         _isAttacking = false;
     }
