@@ -16,7 +16,7 @@ namespace WeaponGA
         /// </summary>
         public static WeaponConfig Decode(WeaponGenome g)
         {
-            var cfg = new WeaponConfig
+            return new WeaponConfig
             {
                 WeaponType = g.WeaponType,
                 Element = g.Element,
@@ -40,7 +40,6 @@ namespace WeaponGA
                 Arc_ArcDegrees = g.Melee_Arc_ArcDegrees,
                 Thrust_LungeDistance = g.Melee_Thrust_LungeDistance
             };
-            return cfg;
         }
     }
 }

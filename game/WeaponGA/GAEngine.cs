@@ -10,7 +10,7 @@ namespace WeaponGA
     /// </summary>
     public sealed class GAEngine
     {
-        private readonly GASettings _s;
+        private readonly GASettings _settings;
         private readonly IFitnessEvaluator _fitness;
         private readonly Random _rng;
 
@@ -21,12 +21,12 @@ namespace WeaponGA
 
         public GAEngine(GASettings settings, IFitnessEvaluator fitness, IEnumerable<WeaponGenome> initialPopulation)
         {
-            _s = settings;
+            _settings = settings;
             _fitness = fitness;
             // Every random draw in the engine comes from this one generator, so the same Seed and
             // the same call order reproduce a run exactly; adding or reordering any Rand() call
             // changes every later result.
-            _rng = new Random(_s.Seed);
+            _rng = new Random(_settings.Seed);
             // Seeds are cloned so that evolving never mutates the caller's genomes.
             _population.AddRange(initialPopulation.Select(g => g.Clone()));
         }
@@ -57,7 +57,7 @@ namespace WeaponGA
             int n = _population.Count;
             // Floor means small fractions give no elites, e.g. 20 * 0.04 = 0.8 gives 0; with the
             // default fraction of 0 nothing is carried over.
-            int eliteCount = Math.Max(0, (int)Math.Floor(n * _s.ElitismFraction));
+            int eliteCount = Math.Max(0, (int)Math.Floor(n * _settings.ElitismFraction));
             var order = Enumerable.Range(0, n)
                                   .OrderByDescending(i => _fitnessCache[i])
                                   .ToArray();
@@ -78,7 +78,7 @@ namespace WeaponGA
                 var c1 = p1.Clone();
                 var c2 = p2.Clone();
 
-                if (Rand() < _s.CrossoverRate)
+                if (Rand() < _settings.CrossoverRate)
                     UniformHybridCrossover(ref c1, ref c2, p1, p2);
 
                 // per-gene mutations, then optional saltation
@@ -109,7 +109,7 @@ namespace WeaponGA
             float bestFit = float.NegativeInfinity;
             // Sampling is with replacement, so the same index can be drawn more than once; a
             // TournamentSize of 0 or less leaves bestIdx at -1.
-            for (int i = 0; i < _s.TournamentSize; i++)
+            for (int i = 0; i < _settings.TournamentSize; i++)
             {
                 int idx = _rng.Next(_population.Count);
                 // Strict comparison keeps the first sampled index on ties; a NaN fitness never
@@ -139,29 +139,29 @@ namespace WeaponGA
 
 
             // numeric: BLX-α when allowed
-            c1.Spread_Shotgun_PelletCount = BLX(p1.Spread_Shotgun_PelletCount, p2.Spread_Shotgun_PelletCount, _s.BLXAlpha);
+            c1.Spread_Shotgun_PelletCount = BLX(p1.Spread_Shotgun_PelletCount, p2.Spread_Shotgun_PelletCount, _settings.BLXAlpha);
             // Argument order does not change the interval, since BLX sorts its inputs; both
             // children sample from the same widened range.
-            c2.Spread_Shotgun_PelletCount = BLX(p2.Spread_Shotgun_PelletCount, p1.Spread_Shotgun_PelletCount, _s.BLXAlpha);
+            c2.Spread_Shotgun_PelletCount = BLX(p2.Spread_Shotgun_PelletCount, p1.Spread_Shotgun_PelletCount, _settings.BLXAlpha);
 
-            c1.Spread_Shotgun_ConeAngle = BLX(p1.Spread_Shotgun_ConeAngle, p2.Spread_Shotgun_ConeAngle, _s.BLXAlpha);
-            c2.Spread_Shotgun_ConeAngle = BLX(p2.Spread_Shotgun_ConeAngle, p1.Spread_Shotgun_ConeAngle, _s.BLXAlpha);
+            c1.Spread_Shotgun_ConeAngle = BLX(p1.Spread_Shotgun_ConeAngle, p2.Spread_Shotgun_ConeAngle, _settings.BLXAlpha);
+            c2.Spread_Shotgun_ConeAngle = BLX(p2.Spread_Shotgun_ConeAngle, p1.Spread_Shotgun_ConeAngle, _settings.BLXAlpha);
 
-            c1.Spread_Sinusoidal_Amplitude = BLX(p1.Spread_Sinusoidal_Amplitude, p2.Spread_Sinusoidal_Amplitude, _s.BLXAlpha);
-            c2.Spread_Sinusoidal_Amplitude = BLX(p2.Spread_Sinusoidal_Amplitude, p1.Spread_Sinusoidal_Amplitude, _s.BLXAlpha);
+            c1.Spread_Sinusoidal_Amplitude = BLX(p1.Spread_Sinusoidal_Amplitude, p2.Spread_Sinusoidal_Amplitude, _settings.BLXAlpha);
+            c2.Spread_Sinusoidal_Amplitude = BLX(p2.Spread_Sinusoidal_Amplitude, p1.Spread_Sinusoidal_Amplitude, _settings.BLXAlpha);
 
-            c1.Spread_Sinusoidal_Frequency = BLX(p1.Spread_Sinusoidal_Frequency, p2.Spread_Sinusoidal_Frequency, _s.BLXAlpha);
-            c2.Spread_Sinusoidal_Frequency = BLX(p2.Spread_Sinusoidal_Frequency, p1.Spread_Sinusoidal_Frequency, _s.BLXAlpha);
+            c1.Spread_Sinusoidal_Frequency = BLX(p1.Spread_Sinusoidal_Frequency, p2.Spread_Sinusoidal_Frequency, _settings.BLXAlpha);
+            c2.Spread_Sinusoidal_Frequency = BLX(p2.Spread_Sinusoidal_Frequency, p1.Spread_Sinusoidal_Frequency, _settings.BLXAlpha);
 
 
-            c1.Spread_LShape_CornerAngle = BLX(p1.Spread_LShape_CornerAngle, p2.Spread_LShape_CornerAngle, _s.BLXAlpha);
-            c2.Spread_LShape_CornerAngle = BLX(p2.Spread_LShape_CornerAngle, p1.Spread_LShape_CornerAngle, _s.BLXAlpha);
+            c1.Spread_LShape_CornerAngle = BLX(p1.Spread_LShape_CornerAngle, p2.Spread_LShape_CornerAngle, _settings.BLXAlpha);
+            c2.Spread_LShape_CornerAngle = BLX(p2.Spread_LShape_CornerAngle, p1.Spread_LShape_CornerAngle, _settings.BLXAlpha);
 
-            c1.Spread_LShape_LegLengthRatio = BLX(p1.Spread_LShape_LegLengthRatio, p2.Spread_LShape_LegLengthRatio, _s.BLXAlpha);
-            c2.Spread_LShape_LegLengthRatio = BLX(p2.Spread_LShape_LegLengthRatio, p1.Spread_LShape_LegLengthRatio, _s.BLXAlpha);
+            c1.Spread_LShape_LegLengthRatio = BLX(p1.Spread_LShape_LegLengthRatio, p2.Spread_LShape_LegLengthRatio, _settings.BLXAlpha);
+            c2.Spread_LShape_LegLengthRatio = BLX(p2.Spread_LShape_LegLengthRatio, p1.Spread_LShape_LegLengthRatio, _settings.BLXAlpha);
 
-            c1.Spread_LShape_TurnSmoothness = BLX(p1.Spread_LShape_TurnSmoothness, p2.Spread_LShape_TurnSmoothness, _s.BLXAlpha);
-            c2.Spread_LShape_TurnSmoothness = BLX(p2.Spread_LShape_TurnSmoothness, p1.Spread_LShape_TurnSmoothness, _s.BLXAlpha);
+            c1.Spread_LShape_TurnSmoothness = BLX(p1.Spread_LShape_TurnSmoothness, p2.Spread_LShape_TurnSmoothness, _settings.BLXAlpha);
+            c2.Spread_LShape_TurnSmoothness = BLX(p2.Spread_LShape_TurnSmoothness, p1.Spread_LShape_TurnSmoothness, _settings.BLXAlpha);
 
             c1.Spread_LShape_TurnDirection = Rand() < 0.5f ? p1.Spread_LShape_TurnDirection : p2.Spread_LShape_TurnDirection;
             c2.Spread_LShape_TurnDirection = Rand() < 0.5f ? p1.Spread_LShape_TurnDirection : p2.Spread_LShape_TurnDirection;
@@ -169,24 +169,24 @@ namespace WeaponGA
             c1.MeleePattern = Rand() < 0.5f ? p1.MeleePattern : p2.MeleePattern;
             c2.MeleePattern = Rand() < 0.5f ? p1.MeleePattern : p2.MeleePattern;
 
-            c1.Melee_Arc_ArcDegrees = BLX(p1.Melee_Arc_ArcDegrees, p2.Melee_Arc_ArcDegrees, _s.BLXAlpha);
-            c2.Melee_Arc_ArcDegrees = BLX(p2.Melee_Arc_ArcDegrees, p1.Melee_Arc_ArcDegrees, _s.BLXAlpha);
+            c1.Melee_Arc_ArcDegrees = BLX(p1.Melee_Arc_ArcDegrees, p2.Melee_Arc_ArcDegrees, _settings.BLXAlpha);
+            c2.Melee_Arc_ArcDegrees = BLX(p2.Melee_Arc_ArcDegrees, p1.Melee_Arc_ArcDegrees, _settings.BLXAlpha);
 
-            c1.Melee_Thrust_LungeDistance = BLX(p1.Melee_Thrust_LungeDistance, p2.Melee_Thrust_LungeDistance, _s.BLXAlpha);
-            c2.Melee_Thrust_LungeDistance = BLX(p2.Melee_Thrust_LungeDistance, p1.Melee_Thrust_LungeDistance, _s.BLXAlpha);
+            c1.Melee_Thrust_LungeDistance = BLX(p1.Melee_Thrust_LungeDistance, p2.Melee_Thrust_LungeDistance, _settings.BLXAlpha);
+            c2.Melee_Thrust_LungeDistance = BLX(p2.Melee_Thrust_LungeDistance, p1.Melee_Thrust_LungeDistance, _settings.BLXAlpha);
 
             // Variables for Stats
-            c1.Damage = BLX(p1.Damage, p2.Damage, _s.BLXAlpha);
-            c2.Damage = BLX(p2.Damage, p1.Damage, _s.BLXAlpha);
+            c1.Damage = BLX(p1.Damage, p2.Damage, _settings.BLXAlpha);
+            c2.Damage = BLX(p2.Damage, p1.Damage, _settings.BLXAlpha);
 
-            c1.Cooldown = BLX(p1.Cooldown, p2.Cooldown, _s.BLXAlpha);
-            c2.Cooldown = BLX(p2.Cooldown, p1.Cooldown, _s.BLXAlpha);
+            c1.Cooldown = BLX(p1.Cooldown, p2.Cooldown, _settings.BLXAlpha);
+            c2.Cooldown = BLX(p2.Cooldown, p1.Cooldown, _settings.BLXAlpha);
 
-            c1.Range = BLX(p1.Range, p2.Range, _s.BLXAlpha);
-            c2.Range = BLX(p2.Range, p1.Range, _s.BLXAlpha);
+            c1.Range = BLX(p1.Range, p2.Range, _settings.BLXAlpha);
+            c2.Range = BLX(p2.Range, p1.Range, _settings.BLXAlpha);
 
-            c1.Knockback = BLX(p1.Knockback, p2.Knockback, _s.BLXAlpha);
-            c2.Knockback = BLX(p2.Knockback, p1.Knockback, _s.BLXAlpha);
+            c1.Knockback = BLX(p1.Knockback, p2.Knockback, _settings.BLXAlpha);
+            c2.Knockback = BLX(p2.Knockback, p1.Knockback, _settings.BLXAlpha);
 
             // enforce bounds
             Clamp(ref c1);
@@ -201,52 +201,52 @@ namespace WeaponGA
         {
 
             // Mutation works on the genome passed in, so callers must hand over a copy they own.
-            if (Rand() < _s.CategoricalPerGeneMutation) g.WeaponType = FlipEnum(g.WeaponType);
-            if (Rand() < _s.CategoricalPerGeneMutation) g.Element = FlipEnum(g.Element);
-            if (Rand() < _s.CategoricalPerGeneMutation) g.Spread = FlipEnum(g.Spread);
+            if (Rand() < _settings.CategoricalPerGeneMutation) g.WeaponType = FlipEnum(g.WeaponType);
+            if (Rand() < _settings.CategoricalPerGeneMutation) g.Element = FlipEnum(g.Element);
+            if (Rand() < _settings.CategoricalPerGeneMutation) g.Spread = FlipEnum(g.Spread);
 
             // PelletCount is blended and crept as a float, so it is not kept integral here.
-            if (Rand() < _s.NumericPerGeneMutation) g.Spread_Shotgun_PelletCount = Creep(g.Spread_Shotgun_PelletCount, _s.MinShotgunPelletCount, _s.MaxShotgunPelletCount);
-            if (Rand() < _s.NumericPerGeneMutation) g.Spread_Shotgun_ConeAngle = Creep(g.Spread_Shotgun_ConeAngle, _s.MinShotgunConeAngle, _s.MaxShotgunConeAngle);
-            if (Rand() < _s.NumericPerGeneMutation) g.Spread_Sinusoidal_Amplitude = Creep(g.Spread_Sinusoidal_Amplitude, _s.MinSinAmplitude, _s.MaxSinAmplitude);
-            if (Rand() < _s.NumericPerGeneMutation) g.Spread_Sinusoidal_Frequency = Creep(g.Spread_Sinusoidal_Frequency, _s.MinSinFrequency, _s.MaxSinFrequency);
-            if (Rand() < _s.NumericPerGeneMutation) g.Spread_LShape_CornerAngle = Creep(g.Spread_LShape_CornerAngle, _s.MinLShapeCornerAngle, _s.MaxLShapeCornerAngle);
-            if (Rand() < _s.NumericPerGeneMutation) g.Spread_LShape_LegLengthRatio = Creep(g.Spread_LShape_LegLengthRatio, _s.MinLShapeLegLengthRatio, _s.MaxLShapeLegLengthRatio);
-            if (Rand() < _s.NumericPerGeneMutation) g.Spread_LShape_TurnSmoothness = Creep(g.Spread_LShape_TurnSmoothness, _s.MinLShapeTurnSmoothness, _s.MaxLShapeTurnSmoothness);
-            if (Rand() < _s.CategoricalPerGeneMutation) g.Spread_LShape_TurnDirection = FlipEnum(g.Spread_LShape_TurnDirection);
+            if (Rand() < _settings.NumericPerGeneMutation) g.Spread_Shotgun_PelletCount = Creep(g.Spread_Shotgun_PelletCount, _settings.MinShotgunPelletCount, _settings.MaxShotgunPelletCount);
+            if (Rand() < _settings.NumericPerGeneMutation) g.Spread_Shotgun_ConeAngle = Creep(g.Spread_Shotgun_ConeAngle, _settings.MinShotgunConeAngle, _settings.MaxShotgunConeAngle);
+            if (Rand() < _settings.NumericPerGeneMutation) g.Spread_Sinusoidal_Amplitude = Creep(g.Spread_Sinusoidal_Amplitude, _settings.MinSinAmplitude, _settings.MaxSinAmplitude);
+            if (Rand() < _settings.NumericPerGeneMutation) g.Spread_Sinusoidal_Frequency = Creep(g.Spread_Sinusoidal_Frequency, _settings.MinSinFrequency, _settings.MaxSinFrequency);
+            if (Rand() < _settings.NumericPerGeneMutation) g.Spread_LShape_CornerAngle = Creep(g.Spread_LShape_CornerAngle, _settings.MinLShapeCornerAngle, _settings.MaxLShapeCornerAngle);
+            if (Rand() < _settings.NumericPerGeneMutation) g.Spread_LShape_LegLengthRatio = Creep(g.Spread_LShape_LegLengthRatio, _settings.MinLShapeLegLengthRatio, _settings.MaxLShapeLegLengthRatio);
+            if (Rand() < _settings.NumericPerGeneMutation) g.Spread_LShape_TurnSmoothness = Creep(g.Spread_LShape_TurnSmoothness, _settings.MinLShapeTurnSmoothness, _settings.MaxLShapeTurnSmoothness);
+            if (Rand() < _settings.CategoricalPerGeneMutation) g.Spread_LShape_TurnDirection = FlipEnum(g.Spread_LShape_TurnDirection);
 
-            if (Rand() < _s.CategoricalPerGeneMutation) g.MeleePattern = FlipEnum(g.MeleePattern);
-            if (Rand() < _s.NumericPerGeneMutation) g.Melee_Arc_ArcDegrees = Creep(g.Melee_Arc_ArcDegrees, _s.MinArcDegrees, _s.MaxArcDegrees);
-            if (Rand() < _s.NumericPerGeneMutation) g.Melee_Thrust_LungeDistance = Creep(g.Melee_Thrust_LungeDistance, _s.MinLungeDistance, _s.MaxLungeDistance);
+            if (Rand() < _settings.CategoricalPerGeneMutation) g.MeleePattern = FlipEnum(g.MeleePattern);
+            if (Rand() < _settings.NumericPerGeneMutation) g.Melee_Arc_ArcDegrees = Creep(g.Melee_Arc_ArcDegrees, _settings.MinArcDegrees, _settings.MaxArcDegrees);
+            if (Rand() < _settings.NumericPerGeneMutation) g.Melee_Thrust_LungeDistance = Creep(g.Melee_Thrust_LungeDistance, _settings.MinLungeDistance, _settings.MaxLungeDistance);
 
             //Functional Variables
-            if (Rand() < _s.NumericPerGeneMutation) g.Damage = Creep(g.Damage, _s.MinDamage, _s.MaxDamage);
-            if (Rand() < _s.NumericPerGeneMutation) g.Cooldown = Creep(g.Cooldown, _s.MinCooldown, _s.MaxCooldown);
-            if (Rand() < _s.NumericPerGeneMutation) g.Range = Creep(g.Range, _s.MinRange, _s.MaxRange);
-            if (Rand() < _s.NumericPerGeneMutation) g.Knockback = Creep(g.Knockback, _s.MinKnockback, _s.MaxKnockback);
+            if (Rand() < _settings.NumericPerGeneMutation) g.Damage = Creep(g.Damage, _settings.MinDamage, _settings.MaxDamage);
+            if (Rand() < _settings.NumericPerGeneMutation) g.Cooldown = Creep(g.Cooldown, _settings.MinCooldown, _settings.MaxCooldown);
+            if (Rand() < _settings.NumericPerGeneMutation) g.Range = Creep(g.Range, _settings.MinRange, _settings.MaxRange);
+            if (Rand() < _settings.NumericPerGeneMutation) g.Knockback = Creep(g.Knockback, _settings.MinKnockback, _settings.MaxKnockback);
 
             // occasional saltation on a few random genes
-            if (Rand() < _s.SaltationPerOffspring)
+            if (Rand() < _settings.SaltationPerOffspring)
             {
                 // number of genes to saltate between 1 and MaxSaltGenes
-                int k = 1 + _rng.Next(_s.MaxSaltGenes);
+                int k = 1 + _rng.Next(_settings.MaxSaltGenes);
 
                 // candidate actions: one for each numeric gene + a few important enums
                 var numericActions = new List<Action>
                 {
-                    () => g.Damage = RandRange(_s.MinDamage, _s.MaxDamage),
-                    () => g.Cooldown       = RandRange(_s.MinCooldown, _s.MaxCooldown),   
-                    () => g.Range          = RandRange(_s.MinRange, _s.MaxRange),
-                    () => g.Knockback = RandRange(_s.MinKnockback, _s.MaxKnockback),
-                    () => g.Spread_Shotgun_PelletCount = RandRange(_s.MinShotgunPelletCount, _s.MaxShotgunPelletCount),
-                    () => g.Spread_Shotgun_ConeAngle = RandRange(_s.MinShotgunConeAngle, _s.MaxShotgunConeAngle),
-                    () => g.Spread_Sinusoidal_Amplitude = RandRange(_s.MinSinAmplitude, _s.MaxSinAmplitude),
-                    () => g.Spread_Sinusoidal_Frequency = RandRange(_s.MinSinFrequency, _s.MaxSinFrequency),
-                    () => g.Melee_Arc_ArcDegrees = RandRange(_s.MinArcDegrees, _s.MaxArcDegrees),
-                    () => g.Melee_Thrust_LungeDistance = RandRange(_s.MinLungeDistance, _s.MaxLungeDistance),
-                    () => g.Spread_LShape_CornerAngle = RandRange(_s.MinLShapeCornerAngle, _s.MaxLShapeCornerAngle),
-                    () => g.Spread_LShape_LegLengthRatio = RandRange(_s.MinLShapeLegLengthRatio, _s.MaxLShapeLegLengthRatio),
-                    () => g.Spread_LShape_TurnSmoothness = RandRange(_s.MinLShapeTurnSmoothness, _s.MaxLShapeTurnSmoothness),
+                    () => g.Damage = RandRange(_settings.MinDamage, _settings.MaxDamage),
+                    () => g.Cooldown       = RandRange(_settings.MinCooldown, _settings.MaxCooldown),   
+                    () => g.Range          = RandRange(_settings.MinRange, _settings.MaxRange),
+                    () => g.Knockback = RandRange(_settings.MinKnockback, _settings.MaxKnockback),
+                    () => g.Spread_Shotgun_PelletCount = RandRange(_settings.MinShotgunPelletCount, _settings.MaxShotgunPelletCount),
+                    () => g.Spread_Shotgun_ConeAngle = RandRange(_settings.MinShotgunConeAngle, _settings.MaxShotgunConeAngle),
+                    () => g.Spread_Sinusoidal_Amplitude = RandRange(_settings.MinSinAmplitude, _settings.MaxSinAmplitude),
+                    () => g.Spread_Sinusoidal_Frequency = RandRange(_settings.MinSinFrequency, _settings.MaxSinFrequency),
+                    () => g.Melee_Arc_ArcDegrees = RandRange(_settings.MinArcDegrees, _settings.MaxArcDegrees),
+                    () => g.Melee_Thrust_LungeDistance = RandRange(_settings.MinLungeDistance, _settings.MaxLungeDistance),
+                    () => g.Spread_LShape_CornerAngle = RandRange(_settings.MinLShapeCornerAngle, _settings.MaxLShapeCornerAngle),
+                    () => g.Spread_LShape_LegLengthRatio = RandRange(_settings.MinLShapeLegLengthRatio, _settings.MaxLShapeLegLengthRatio),
+                    () => g.Spread_LShape_TurnSmoothness = RandRange(_settings.MinLShapeTurnSmoothness, _settings.MaxLShapeTurnSmoothness),
                 };
 
                 // Enum resets always pick a different value than the current one, unlike numeric
@@ -305,21 +305,21 @@ namespace WeaponGA
         private void Clamp(ref WeaponGenome g)
         {
             // More Functional Genes
-            g.Damage = Clamp(g.Damage, _s.MinDamage, _s.MaxDamage);
-            g.Cooldown = Clamp(g.Cooldown, _s.MinCooldown, _s.MaxCooldown);
-            g.Range = Clamp(g.Range, _s.MinRange, _s.MaxRange);
-            g.Knockback = Clamp(g.Knockback, _s.MinKnockback, _s.MaxKnockback);
+            g.Damage = Clamp(g.Damage, _settings.MinDamage, _settings.MaxDamage);
+            g.Cooldown = Clamp(g.Cooldown, _settings.MinCooldown, _settings.MaxCooldown);
+            g.Range = Clamp(g.Range, _settings.MinRange, _settings.MaxRange);
+            g.Knockback = Clamp(g.Knockback, _settings.MinKnockback, _settings.MaxKnockback);
 
-            g.Spread_Shotgun_PelletCount = Clamp(g.Spread_Shotgun_PelletCount, _s.MinShotgunPelletCount, _s.MaxShotgunPelletCount);
-            g.Spread_Shotgun_ConeAngle = Clamp(g.Spread_Shotgun_ConeAngle, _s.MinShotgunConeAngle, _s.MaxShotgunConeAngle);
-            g.Spread_Sinusoidal_Amplitude = Clamp(g.Spread_Sinusoidal_Amplitude, _s.MinSinAmplitude, _s.MaxSinAmplitude);
-            g.Spread_Sinusoidal_Frequency = Clamp(g.Spread_Sinusoidal_Frequency, _s.MinSinFrequency, _s.MaxSinFrequency);
-            g.Spread_LShape_CornerAngle = Clamp(g.Spread_LShape_CornerAngle, _s.MinLShapeCornerAngle, _s.MaxLShapeCornerAngle);
-            g.Spread_LShape_LegLengthRatio = Clamp(g.Spread_LShape_LegLengthRatio, _s.MinLShapeLegLengthRatio, _s.MaxLShapeLegLengthRatio);
-            g.Spread_LShape_TurnSmoothness = Clamp(g.Spread_LShape_TurnSmoothness, _s.MinLShapeTurnSmoothness, _s.MaxLShapeTurnSmoothness);
+            g.Spread_Shotgun_PelletCount = Clamp(g.Spread_Shotgun_PelletCount, _settings.MinShotgunPelletCount, _settings.MaxShotgunPelletCount);
+            g.Spread_Shotgun_ConeAngle = Clamp(g.Spread_Shotgun_ConeAngle, _settings.MinShotgunConeAngle, _settings.MaxShotgunConeAngle);
+            g.Spread_Sinusoidal_Amplitude = Clamp(g.Spread_Sinusoidal_Amplitude, _settings.MinSinAmplitude, _settings.MaxSinAmplitude);
+            g.Spread_Sinusoidal_Frequency = Clamp(g.Spread_Sinusoidal_Frequency, _settings.MinSinFrequency, _settings.MaxSinFrequency);
+            g.Spread_LShape_CornerAngle = Clamp(g.Spread_LShape_CornerAngle, _settings.MinLShapeCornerAngle, _settings.MaxLShapeCornerAngle);
+            g.Spread_LShape_LegLengthRatio = Clamp(g.Spread_LShape_LegLengthRatio, _settings.MinLShapeLegLengthRatio, _settings.MaxLShapeLegLengthRatio);
+            g.Spread_LShape_TurnSmoothness = Clamp(g.Spread_LShape_TurnSmoothness, _settings.MinLShapeTurnSmoothness, _settings.MaxLShapeTurnSmoothness);
 
-            g.Melee_Arc_ArcDegrees = Clamp(g.Melee_Arc_ArcDegrees, _s.MinArcDegrees, _s.MaxArcDegrees);
-            g.Melee_Thrust_LungeDistance = Clamp(g.Melee_Thrust_LungeDistance, _s.MinLungeDistance, _s.MaxLungeDistance);
+            g.Melee_Arc_ArcDegrees = Clamp(g.Melee_Arc_ArcDegrees, _settings.MinArcDegrees, _settings.MaxArcDegrees);
+            g.Melee_Thrust_LungeDistance = Clamp(g.Melee_Thrust_LungeDistance, _settings.MinLungeDistance, _settings.MaxLungeDistance);
         }
 
         /// <summary>

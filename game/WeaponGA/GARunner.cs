@@ -89,8 +89,7 @@ namespace WeaponGA
 
                 foreach (var (_, g) in presentSet)
                 {
-                    var properUIOffer = Decoder.Decode(g);
-                    _currentOffers.Add(properUIOffer);
+                    _currentOffers.Add(Decoder.Decode(g));
                 }
 
                 bool shouldPause = (gen != gens);
