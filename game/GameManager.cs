@@ -225,7 +225,7 @@ public class GameManager : MonoBehaviour, ICanPause
         if (_isPaused)
             UnPause();
 
-        Time.timeScale = 1f;
+        Time.timeScale = DEFAULT_TIME_SCALE;
         SceneManager.LoadSceneAsync("Main Menu");
     }
 
