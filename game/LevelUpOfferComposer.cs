@@ -283,7 +283,7 @@ public sealed class LevelUpOfferComposer
                 // both appear, but the same target never appears twice.
                 int catVal;
 
-                // KEY STEP: use the NEW value as the variety key
+                // Use the new value as the variety key
                 switch (flip.Category)
                 {
                     case EnumCategory.Element:
@@ -373,7 +373,7 @@ public sealed class LevelUpOfferComposer
 
         // ProposedNewValue is shown and logged only. UpgradeApplier recomputes the new value from
         // PercentDelta and does not clamp it.
-        var offer = new UpgradeOffer
+        return new UpgradeOffer
         {
             Type            = UpgradeType.PercentNumeric,
             Target          = wc,
@@ -384,8 +384,6 @@ public sealed class LevelUpOfferComposer
             DisplayText     = $"{(percentChange > 0 ? "+" : "")}{percentChange}% {PrettyName(stat)}",
             DisplaySprite   = sprite
         };
-
-        return offer;
     }
 
     //Checks
@@ -612,7 +610,7 @@ public sealed class LevelUpOfferComposer
         foreach (WeaponGA.WeaponElement ele in (WeaponGA.WeaponElement[])Enum.GetValues(typeof(WeaponGA.WeaponElement)))
         {
             // The current value is skipped so a flip always changes something.
-            if (EqualityComparer<WeaponGA.WeaponElement>.Default.Equals(ele, curElem)) continue;
+            if (ele == curElem) continue;
             list.Add(new UpgradeOffer
             {
                 Type = UpgradeType.EnumFlip,

@@ -10,11 +10,9 @@ public static class UpgradeApplier
     {
         if (offer == null || offer.Target == null) return;
 
-        var go = offer.Target;
-
         // BEHAVIOR-LEVEL ONLY: grab whichever mode is attached to this weapon.
-        var ranged = go.GetComponent<RangedWeaponBehavior>();
-        var melee  = go.GetComponent<MeleeWeaponBehavior>();
+        var ranged = offer.Target.GetComponent<RangedWeaponBehavior>();
+        var melee  = offer.Target.GetComponent<MeleeWeaponBehavior>();
 
         switch (offer.Type)
         {

@@ -60,7 +60,7 @@ public sealed class WeaponAssembler : MonoBehaviour
             case WeaponGA.ProjectileSpread.Shotgun:
                 // Splits the total damage over the pellets and truncates the result.
                 // Example: 30 damage with 4 pellets gives 7 each.
-                rangedWeapon.Damage = (int) (cfg.Damage / cfg.Shotgun_PelletCount);
+                rangedWeapon.Damage = cfg.Damage / cfg.Shotgun_PelletCount;
                 // Shotgun spreads also fire 1.5 times slower, so 0.4 s becomes 0.6 s.
                 rangedWeapon.CooldownSeconds = cfg.Cooldown * 1.5f;
                 rangedWeapon.PelletCount = cfg.Shotgun_PelletCount;

@@ -53,14 +53,7 @@ public class WeaponInventory : MonoBehaviour
 
         weaponTransform.localPosition = localPos;
 
-        if (type == WeaponType.Ranged)
-        {
-            weaponTransform.localRotation = Quaternion.identity;
-        }
-        else
-        {
-            weaponTransform.localRotation = Quaternion.identity;
-        }
+        weaponTransform.localRotation = Quaternion.identity;
 
         _weapons.Add(weapon);
         // Raised only after a successful add, never on rejection.
