@@ -141,10 +141,9 @@ public class EnemyMovement : MonoBehaviour
             desired = desired.normalized * effectiveSpeed;
 
         // Steering acceleration (smooth turning)
-        var maxAccel = maxSteeringForce;
         // Limits the velocity change per physics step to maxSteeringForce * dt. For example, 20 *
         // 0.02 s = 0.4 units/sec per step.
-        Vector2 steer = Vector2.MoveTowards(rb.linearVelocity, desired, maxAccel * Time.fixedDeltaTime);
+        Vector2 steer = Vector2.MoveTowards(rb.linearVelocity, desired, maxSteeringForce * Time.fixedDeltaTime);
 
         // Writes velocity directly, so any other force on the body is overwritten each step.
         rb.linearVelocity = steer;

@@ -62,7 +62,7 @@ public abstract class ProjectileBase : MonoBehaviour
             {
                 // Falls back to pushing away from the projectile when the stored direction is
                 // about zero.
-                Vector2 dir = _direction.sqrMagnitude > 0.0001f ? (Vector2) _direction : (Vector2)(other.transform.position - transform.position).normalized;
+                Vector2 dir = _direction.sqrMagnitude > 0.0001f ? _direction : (Vector2)(other.transform.position - transform.position).normalized;
                 dmg.TakeHit(Damage, dir, Knockback, Element);
             }
             // The projectile is destroyed on any enemy-layer hit, even if nothing takes damage.

@@ -27,10 +27,9 @@ public class ProjectileLShape : ProjectileBase
 
         float signedAngle = Mathf.Deg2Rad * (_turnDir == TurnDirection.Left ? _cornerAngleDeg : -_cornerAngleDeg);
 
-        var baseDir = _dirLeg1;
         Vector2 rotated = new Vector2(
-            baseDir.x * Mathf.Cos(signedAngle) - baseDir.y * Mathf.Sin(signedAngle),
-            baseDir.x * Mathf.Sin(signedAngle) + baseDir.y * Mathf.Cos(signedAngle)
+            _dirLeg1.x * Mathf.Cos(signedAngle) - _dirLeg1.y * Mathf.Sin(signedAngle),
+            _dirLeg1.x * Mathf.Sin(signedAngle) + _dirLeg1.y * Mathf.Cos(signedAngle)
         );
 
         _dirLeg2 = rotated.normalized;

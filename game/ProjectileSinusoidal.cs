@@ -20,13 +20,12 @@ public class ProjectileSinusoidal : ProjectileBase
 
         // Lateral offset is multiplied by deltaTime, so it acts as a sideways speed rather than a
         // set displacement.
-        Vector2 forDir2 = _speed * Time.deltaTime * _direction;
+        Vector2 forwardStep = _speed * Time.deltaTime * _direction;
         // Frequency is in cycles per second, e.g. 2 gives two full waves per second.
         float offset = _amplitude * Mathf.Sin(_frequency * _age * Mathf.PI * 2f);
-        Vector2 latDir2 = _perp * offset;
+        Vector2 lateralVelocity = _perp * offset;
 
-        var pos = (Vector2) transform.position + forDir2 + latDir2 * Time.deltaTime;
-        transform.position = pos;
+        transform.position = (Vector2) transform.position + forwardStep + lateralVelocity * Time.deltaTime;
 
         base.Update();
 	}

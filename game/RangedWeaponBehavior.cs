@@ -230,8 +230,7 @@ public class RangedWeaponBehavior : MonoBehaviour
         // A skin lacking a MuzzlePoint child also leaves the muzzle null.
         if (activeChild != null)
         {
-            Transform muzzle = activeChild.Find("MuzzlePoint");
-            _activeMuzzle = muzzle;
+            _activeMuzzle = activeChild.Find("MuzzlePoint");
         }
         else
         {
