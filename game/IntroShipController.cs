@@ -33,8 +33,7 @@ public class IntroShipController : MonoBehaviour
 
         // Starts below the bottom edge of the view, 10 units from the camera, and flies to world
         // origin.
-        Vector3 start = Camera.main.ViewportToWorldPoint(new Vector3(0.5f, -0.2f, 10f));
-        transform.position = start;
+        transform.position = Camera.main.ViewportToWorldPoint(new Vector3(0.5f, -0.2f, 10f));
 
         // Get player references
         player = GameManager.Instance.Player;

@@ -25,7 +25,7 @@ public class MenuManager : MonoBehaviour
     {
         if (ActiveUI == null)
         {
-            Debug.LogError("You must assign an active UI to MainMenuManager.");
+            Debug.LogError("You must assign an active UI to MenuManager.");
         }
 
         // Still runs after the error above, so a missing ActiveUI throws here.

@@ -165,13 +165,12 @@ public class ObjectiveDefense : MonoBehaviour, IObjectiveInfo
     {
         int segments = ringRenderer.positionCount;
         float angleStep = 2 * Mathf.PI / (segments - 1);
-        float radius = activationRadius;
 
         float angle = 0f;
         for (int i = 0; i < segments; i++)
         {
-            float x = Mathf.Cos(angle) * radius;
-            float y = Mathf.Sin(angle) * radius;
+            float x = Mathf.Cos(angle) * activationRadius;
+            float y = Mathf.Sin(angle) * activationRadius;
             ringRenderer.SetPosition(i, new Vector3(x, y, 0));
             angle += angleStep;
         }

@@ -48,10 +48,8 @@ public class UIInventoryMenu : MonoBehaviour
         for (int i = 0; i < _maxWeapons; i++)
         {
             var itemGO = Instantiate(_weaponDisplayPrefab, transform);
-            var displaySO = itemGO.GetComponent<UIInventoryMenuItem>();
-            var rectTrans = itemGO.GetComponent<RectTransform>();
-            var image = displaySO.UIImage;
-            _weaponDisplays.Add(displaySO);
+            var menuItem = itemGO.GetComponent<UIInventoryMenuItem>();
+            _weaponDisplays.Add(menuItem);
         }
 
         isInitialized = true;

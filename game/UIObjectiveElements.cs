@@ -109,7 +109,7 @@ public class UIObjectiveElements : MonoBehaviour
             }
 
             if (GameManager.Instance.CompleteObjectives.TryGetValue(ob.Name(), out bool complete)
-                && complete == true)
+                && complete)
             {
                 indic.CanvasGroup.alpha = 0;
                 continue;
@@ -173,10 +173,8 @@ public class UIObjectiveElements : MonoBehaviour
         {
             // Appends to the existing list instead of replacing it, so the ship target follows any
             // objectives already listed.
-            var icsc = new CustomObjectiveInfo(ObjectiveNames.GoToShip, "Go back to your ship!",
-                GameManager.Instance.IntroShipController.transform);
-
-            _objectiveInfos.Add(icsc);
+            _objectiveInfos.Add(new CustomObjectiveInfo(ObjectiveNames.GoToShip, "Go back to your ship!",
+                GameManager.Instance.IntroShipController.transform));
         }
         else
         {
@@ -205,8 +203,7 @@ public class UIObjectiveElements : MonoBehaviour
             var textMesh = indicator.IconObject.GetComponentInChildren<TMP_Text>(true);
             if (textMesh != null)
             {
-                string text = _debugTextDict[objective.Name()];
-                textMesh.text = text;
+                textMesh.text = _debugTextDict[objective.Name()];
             }
 
             indicator.IconObject.SetActive(true);
