@@ -9,13 +9,11 @@ namespace Tests
     {
         static bool Complete(ObjectiveNames name) => GameManager.Instance.CompleteObjectives[name];
 
-        static T Objective<T>() where T : Object => Game.Find<T>();
-
         [Fact]
         public void Zone_completes_after_the_rolled_time_inside_and_progress_decays_after_leaving()
         {
             using var game = Level.Quiet();
-            var zone = Objective<ObjectiveZone>();
+            var zone = Game.Find<ObjectiveZone>();
             Level.GoTo(game, 10f, 0f);
             game.Do("wait 3");
             Level.GoTo(game, 10f, 5f);
@@ -35,7 +33,7 @@ namespace Tests
         public void Kill_zone_counts_only_kills_inside_it_up_to_the_rolled_number()
         {
             using var game = Level.Quiet();
-            var zone = Objective<ObjectiveKillZone>();
+            var zone = Game.Find<ObjectiveKillZone>();
             var outside = Level.Spawn(Start.Assets.MeleeEnemy, 8f, 8f);
             outside.GetComponent<EnemyHealth>().TakeDamage(50);
             for (int i = 0; i < zone.requiredKills; i++)
@@ -54,7 +52,7 @@ namespace Tests
         public void Payload_is_escorted_along_the_A_star_path_round_the_rock_through_its_waypoints()
         {
             using var game = Level.Quiet("Neptune");
-            var payload = Objective<ObjectivePayload>();
+            var payload = Game.Find<ObjectivePayload>();
             var path = Level.Private<List<Vector3>>(payload, "path");
             Assert.DoesNotContain(path, p => Mathf.Abs(p.x + 12f) < 2f && Mathf.Abs(p.y - 11f) < 2f);
             // A pebble 0.2 off the first diagonal step, clear of the path's cells.
@@ -77,7 +75,7 @@ namespace Tests
         public void The_pathfinder_finds_a_clear_path_and_falls_back_to_the_goal_when_there_is_none()
         {
             using var game = Level.Quiet("Neptune");
-            var finder = Objective<PayloadPathfinder>();
+            var finder = Game.Find<PayloadPathfinder>();
             var path = finder.FindPath(new Vector3(-12f, 6f, 0f), new Vector3(-12f, 16f, 0f));
             Assert.Equal(new Vector3(-12f, 16f, 0f), path.Last());
             Assert.All(path, p => Assert.Null(Physics2D.OverlapCircle(p, finder.clearanceRadius, finder.obstacleMask)));
@@ -91,7 +89,7 @@ namespace Tests
         public void Zone_payload_mover_rolls_straight_to_its_target_while_the_player_is_near()
         {
             using var game = Level.Quiet();
-            var cart = Objective<ZonePayloadMover>();
+            var cart = Game.Find<ZonePayloadMover>();
             game.Do("wait 2");
             Assert.Equal(new Vector3(-14f, -12f, 0f), cart.transform.position);
 
@@ -114,7 +112,7 @@ namespace Tests
         public void Simon_says_grows_the_sequence_on_success_and_replays_it_after_a_wrong_plate_or_a_timeout()
         {
             using var game = Level.Quiet("Neptune");
-            var simon = Objective<ObjectiveSimonSays>();
+            var simon = Game.Find<ObjectiveSimonSays>();
             var sequence = Level.Private<List<int>>(simon, "sequence");
             Level.GoTo(game, 12f, -5f);
             game.Do("wait 4");
@@ -144,7 +142,7 @@ namespace Tests
         public void Zone_payload_is_captured_then_its_payload_is_escorted_to_its_destination()
         {
             using var game = Level.Quiet("Terra");
-            var objective = Objective<ObjectiveZonePayload>();
+            var objective = Game.Find<ObjectiveZonePayload>();
             Level.GoTo(game, 10f, 1f);
             game.Do("wait 2");
             Level.GoTo(game, 10f, -6f);
@@ -164,7 +162,7 @@ namespace Tests
         public void A_zone_payload_without_a_destination_is_escorted_ten_units_up()
         {
             using var game = Level.Quiet("Terra");
-            var objective = Objective<ObjectiveZonePayload>();
+            var objective = Game.Find<ObjectiveZonePayload>();
             objective.payloadDestination = null;
             Level.GoTo(game, 10f, 1f);
             game.Do("wait 6.5");
@@ -178,7 +176,7 @@ namespace Tests
         public void Shrine_orbs_launch_when_the_player_comes_near_and_each_is_carried_back()
         {
             using var game = Level.Quiet("Neptune");
-            var shrine = Objective<ObjectiveShrine>();
+            var shrine = Game.Find<ObjectiveShrine>();
             game.Do("wait 1");
             Assert.Empty(shrine.spawnedOrbs);
             Level.GoTo(game, 0f, -10f);
@@ -204,7 +202,7 @@ namespace Tests
         public void A_shrine_with_fewer_orb_spots_than_rolled_orbs_completes_when_the_launched_ones_return()
         {
             using var game = Level.Quiet("Neptune");
-            var shrine = Objective<ObjectiveShrine>();
+            var shrine = Game.Find<ObjectiveShrine>();
             foreach (var spot in Object.FindObjectsOfType<Transform>().Where(t => t.name == "ObjSpawn").Skip(1)) Object.Destroy(spot.gameObject);
             Level.GoTo(game, 0f, -10f);
             game.Do("wait 3");
@@ -221,7 +219,7 @@ namespace Tests
         public void Defense_holds_for_the_rolled_time_and_an_enemy_inside_resets_it()
         {
             using var game = Level.Quiet("Terra");
-            var defense = Objective<ObjectiveDefense>();
+            var defense = Game.Find<ObjectiveDefense>();
             Level.GoTo(game, -12f, 0f);
             game.Do("wait 2");
             var enemy = Level.Spawn(Start.Assets.MeleeEnemy, -15f, 3f);
@@ -241,7 +239,7 @@ namespace Tests
         public void Crystal_fires_rotating_lasers_when_hit_heals_after_a_quiet_spell_and_breaks()
         {
             using var game = Level.Quiet();
-            var crystal = Objective<CrystalObjective>();
+            var crystal = Game.Find<CrystalObjective>();
             Level.GoTo(game, 0f, 8f);
             crystal.TakeDamage(30);
             Assert.Equal(4, Level.Count("Laser"));
